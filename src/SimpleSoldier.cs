@@ -85,7 +85,7 @@ namespace PelteLio
 
         public void UpdateSimpleSoldier(GameTime gameTime, Vector3 position, Quaternion rotation, byte clipNumber)
         {
-            soldierWorld = Matrix.Transform(Matrix.Identity, rotation) * Matrix.CreateTranslation(position);
+            soldierWorld = Matrix.CreateFromQuaternion(rotation) * Matrix.CreateTranslation(position);
             // Only 1 and 2 map to clip names. Any other number gives a name that the clip
             // dictionary lookup rejects.
             string runOrWalk = "Unknown";
@@ -150,7 +150,7 @@ namespace PelteLio
 
         public void UpdateDeadSoldier(GameTime gameTime, Vector3 position, Quaternion rotation)
         {
-            soldierWorld = Matrix.Transform(Matrix.Identity, rotation) * Matrix.CreateTranslation(position);
+            soldierWorld = Matrix.CreateFromQuaternion(rotation) * Matrix.CreateTranslation(position);
 
 
             // A dead soldier always uses "Take 002", whatever clip was playing before.

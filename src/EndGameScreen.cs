@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Net;
+
+namespace PelteLio
+{
+    // SKELETON: to be written.
+    class EndGameScreen : GameScreen
+    {
+        public EndGameScreen(NetworkSession networkSession, string winningTeam) { }
+        public EndGameScreen(NetworkSession networkSession) { }
+    }
+}
