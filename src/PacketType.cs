@@ -12,5 +12,7 @@ namespace PelteLio
     public enum PacketType : byte
     {
         Barrels = 3,
+        /// <summary>The host's match settings, sent in the lobby before the game starts.</summary>
+        Settings = 4,
     }
 }
