@@ -19,12 +19,14 @@ namespace PelteLio
         {
             // Create our menu entries.
             MenuEntry GamePadControl = new MenuEntry(Resources.GamePadControl);
+            MenuEntry KeyboardControl = new MenuEntry(Resources.KeyboardControl);
             MenuEntry ControllerSettings = new MenuEntry(Resources.ControllerSettings);
             MenuEntry AboutTheGame = new MenuEntry(Resources.AboutTheGame);
             MenuEntry back = new MenuEntry(Resources.Back);
 			
             // Hook up menu event handlers.
             GamePadControl.Selected += GamePadControlMenuEntrySelected;
+            KeyboardControl.Selected += KeyboardControlMenuEntrySelected;
             ControllerSettings.Selected += ControllerSettingsMenuEntrySelected;
             AboutTheGame.Selected += AboutTheGameMenuEntrySelected;
             // Back is wired to the same OnCancel handler that cancelling the screen uses.
@@ -32,6 +34,7 @@ namespace PelteLio
             
             // Add entries to the menu.
             MenuEntries.Add(GamePadControl);
+            MenuEntries.Add(KeyboardControl);
             // Entries are shown in the order they are added, which keeps Back last.
             MenuEntries.Add(ControllerSettings);
             MenuEntries.Add(AboutTheGame);
