@@ -1,0 +1,162 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using PelteLio;
+using Xunit;
+
+namespace PelteLio.Tests
+{
+    public class ScreenTests
+    {
+        /// <summary>
+        /// An input state where the given keys went down this frame, for every player.
+        /// </summary>
+        static InputState Press(params Keys[] keys)
+        {
+            InputState input = new InputState();
+            for (int i = 0; i < InputState.MaxInputs; i++)
+                input.CurrentKeyboardStates[i] = new KeyboardState(keys);
+            return input;
+        }
+
+        static void Run(Game game, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+                game.RunOneFrame();
+        }
+
+        [Fact]
+        public void ControllerSettingsMenuWrapsBothWaysAndFlipsTheAxesCameraReads()
+        {
+            // Camera cannot be built yet (its weapon model is not in the content), so the test
+            // stops at the Program.invertedAxisX/Y values that Camera.PlayerInput reads.
+            try
+            {
+                // Up from the first entry wraps to Back, which cancels the menu.
+                ControllerSettingsScreen screen = new ControllerSettingsScreen(PlayerIndex.Two);
+                screen.HandleInput(Press(Keys.Up));
+                screen.HandleInput(Press(Keys.Enter));
+                Assert.True(screen.IsExiting);
+
+                // Down from Back wraps to the first entry.
+                screen = new ControllerSettingsScreen(PlayerIndex.Two);
+                screen.HandleInput(Press(Keys.Up));
+                screen.HandleInput(Press(Keys.Down));
+                screen.HandleInput(Press(Keys.Enter));
+                screen.HandleInput(Press(Keys.Down));
+                screen.HandleInput(Press(Keys.Space));
+
+                Assert.Equal(new[] { false, true, false, false }, Program.invertedAxisX);
+                Assert.Equal(new[] { false, true, false, false }, Program.invertedAxisY);
+                Assert.False(screen.IsExiting);
+
+                screen.HandleInput(Press(Keys.Escape));
+                Assert.True(screen.IsExiting);
+            }
+            finally
+            {
+                System.Array.Clear(Program.invertedAxisX, 0, 4);
+                System.Array.Clear(Program.invertedAxisY, 0, 4);
+            }
+        }
+
+        [Fact]
+        public void SettingsCycleAndSaveWriteProgram()
+        {
+            Program.gameMode = 0;
+            Program.currentMap = 2;
+            Program.totalGameTimeMilliseconds = 9 * 60000;
+            Program.maxKills = 60;
+            try
+            {
+                NetworkSettingsScreen screen = new NetworkSettingsScreen();
+                screen.HandleInput(Press(Keys.Enter));  // map: Fortrest wraps to Valley
+                screen.HandleInput(Press(Keys.Down));
+                screen.HandleInput(Press(Keys.Enter));  // mode: Deathmatch adds the max kills entry
+                screen.HandleInput(Press(Keys.Down));
+                screen.HandleInput(Press(Keys.Enter));  // time: 9 -> 10
+                screen.HandleInput(Press(Keys.Enter));  // time: 10 -> 15
+                screen.HandleInput(Press(Keys.Down));
+                screen.HandleInput(Press(Keys.Enter));  // max kills: 60 wraps to 1
+                Assert.Equal(2, Program.currentMap);
+
+                screen.HandleInput(Press(Keys.Down));
+                screen.HandleInput(Press(Keys.Enter));  // save and exit
+
+                Assert.Equal(0, Program.currentMap);
+                Assert.Equal(1, Program.gameMode);
+                Assert.Equal(15 * 60000, Program.totalGameTimeMilliseconds);
+                Assert.Equal(1, Program.maxKills);
+                Assert.True(screen.IsExiting);
+            }
+            finally
+            {
+                Program.gameMode = 0;
+                Program.currentMap = 0;
+                Program.totalGameTimeMilliseconds = 5 * 60000;
+                Program.maxKills = 15;
+            }
+        }
+
+        [Fact]
+        public void ScreensTransitionOnCoverThoseBelowAndAreRemovedOnExit()
+        {
+            using (Game1 game = new Game1())
+            {
+                game.RunOneFrame();
+                ScreenManager manager = game.Components.OfType<ScreenManager>().Single();
+                GameScreen mainMenu = manager.GetScreens().Last();
+
+                OptionScreen options = new OptionScreen();
+                manager.AddScreen(options, null);
+                Run(game, 60);
+
+                Assert.Equal(ScreenState.Active, options.ScreenState);
+                Assert.Equal(ScreenState.Hidden, mainMenu.ScreenState);
+
+                // A popup covers nothing: the menu beneath stays shown.
+                AboutTheGameScreen popup = new AboutTheGameScreen();
+                manager.AddScreen(popup, null);
+                Run(game, 30);
+
+                Assert.Equal(ScreenState.Active, popup.ScreenState);
+                Assert.Equal(ScreenState.Active, options.ScreenState);
+
+                popup.ExitScreen();
+                options.ExitScreen();
+                Run(game, 60);
+
+                Assert.Equal(new[] { typeof(BackgroundScreen), typeof(MainMenuScreen) },
+                             manager.GetScreens().Select(s => s.GetType()));
+                Assert.Equal(ScreenState.Active, mainMenu.ScreenState);
+            }
+        }
+
+        [Fact]
+        public void PauseMenuWithoutSessionResumesOrQuitsToTheMainMenu()
+        {
+            using (Game1 game = new Game1())
+            {
+                game.RunOneFrame();
+                ScreenManager manager = game.Components.OfType<ScreenManager>().Single();
+
+                PauseMenuScreen pause = new PauseMenuScreen(null);
+                manager.AddScreen(pause, PlayerIndex.One);
+                pause.HandleInput(Press(Keys.Enter));
+                Assert.True(pause.IsExiting);
+
+                pause = new PauseMenuScreen(null);
+                manager.AddScreen(pause, PlayerIndex.One);
+                GameScreen[] before = manager.GetScreens();
+                pause.HandleInput(Press(Keys.Down));
+                pause.HandleInput(Press(Keys.Enter));
+                Run(game, 90);
+
+                GameScreen[] after = manager.GetScreens();
+                Assert.Equal(new[] { typeof(BackgroundScreen), typeof(MainMenuScreen) },
+                             after.Select(s => s.GetType()));
+                Assert.Empty(after.Intersect(before));
+            }
+        }
+    }
+}
