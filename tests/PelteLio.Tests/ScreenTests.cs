@@ -1,6 +1,7 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Net;
 using PelteLio;
 using Xunit;
 
@@ -156,6 +157,38 @@ namespace PelteLio.Tests
                 Assert.Equal(new[] { typeof(BackgroundScreen), typeof(MainMenuScreen) },
                              after.Select(s => s.GetType()));
                 Assert.Empty(after.Intersect(before));
+            }
+        }
+
+        [Fact]
+        public void HostPauseMenuReturnsToLobbyOrEndsTheSession()
+        {
+            using (Game1 game = new Game1())
+            {
+                game.RunOneFrame();
+                ScreenManager manager = game.Components.OfType<ScreenManager>().Single();
+                NetworkSession session = NetworkSession.Create(NetworkSessionType.Local, 4, 4);
+                game.Services.AddService(typeof(NetworkSession), session);
+                session.StartGame();
+
+                PauseMenuScreen pause = new PauseMenuScreen(session);
+                manager.AddScreen(pause, PlayerIndex.One);
+                pause.HandleInput(Press(Keys.Down));
+                pause.HandleInput(Press(Keys.Enter));
+                Assert.Equal(NetworkSessionState.Lobby, session.SessionState);
+                Assert.True(pause.IsExiting);
+
+                // End Session is the last entry.
+                pause = new PauseMenuScreen(session);
+                manager.AddScreen(pause, PlayerIndex.One);
+                pause.HandleInput(Press(Keys.Up));
+                pause.HandleInput(Press(Keys.Enter));
+                Run(game, 90);
+
+                Assert.True(session.IsDisposed);
+                Assert.Null(game.Services.GetService(typeof(NetworkSession)));
+                Assert.Equal(new[] { typeof(BackgroundScreen), typeof(MainMenuScreen) },
+                             manager.GetScreens().Select(s => s.GetType()));
             }
         }
     }
