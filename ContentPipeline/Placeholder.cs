@@ -1,7 +1,0 @@
-namespace PelteLio.ContentPipeline
-{
-    // SKELETON: processors and writers go here.
-    internal static class Placeholder
-    {
-    }
-}
