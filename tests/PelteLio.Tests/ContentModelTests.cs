@@ -112,6 +112,24 @@ namespace PelteLio.Tests
             }
         }
 
+        [Fact]
+        public void TreeGrassAndBarrelModelsCarryTheVegetationEffectWithTheirTexture()
+        {
+            using (Game1 game = new Game1())
+            {
+                game.RunOneFrame();
+
+                foreach (string asset in new[] { "Barrels/Barrel", "Trees/Oak_Bald_06", "Trees/Bleech_Bald_01", "Grass/grass_v3", "Grass/grass_v4" })
+                    foreach (ModelMesh mesh in game.Content.Load<Model>("Models/" + asset).Meshes)
+                        foreach (ModelMeshPart part in mesh.MeshParts)
+                        {
+                            Assert.NotNull(part.Effect.Techniques["NoInstancing"]);
+                            Assert.NotNull(part.Effect.Parameters["WindTime"]);
+                            Assert.NotNull(part.Effect.Parameters["Texture"].GetValueTexture2D());
+                        }
+            }
+        }
+
         static string SourceDirectory()
         {
             string directory = AppContext.BaseDirectory;
