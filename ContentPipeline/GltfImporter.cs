@@ -35,6 +35,10 @@ namespace PelteLio.ContentPipeline
             identity = new ContentIdentity(filename, "GltfImporter");
             ModelRoot gltf = ModelRoot.Load(filename);
 
+            // A change to a .bin beside the model rebuilds it too.
+            foreach (string satellite in ModelRoot.GetSatellitePaths(filename))
+                context.AddDependency(Path.Combine(Path.GetDirectoryName(filename), satellite));
+
             joints = new HashSet<Node>(gltf.LogicalSkins.SelectMany(skin => skin.Joints));
             materials = new Dictionary<Material, MaterialContent>();
 
