@@ -3,7 +3,6 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PelteLio;
-using SkinnedModelLibrary;
 using Xunit;
 
 namespace PelteLio.Tests
@@ -31,7 +30,7 @@ namespace PelteLio.Tests
                 int rows = BitConverter.ToInt32(bmp, 22);
                 Assert.Equal(129, width);
                 int stride = (width * 3 + 3) & ~3;
-                foreach (Point p in new[] { new Point(0, 0), new Point(64, 64), new Point(20, 100), new Point(127, 3) })
+                foreach (Point p in new[] { new Point(40, 71), new Point(64, 64), new Point(20, 100), new Point(127, 3) })
                 {
                     byte red = bmp[BitConverter.ToInt32(bmp, 10) + (rows - 1 - p.Y) * stride + p.X * 3 + 2];
                     float height;
@@ -94,10 +93,12 @@ namespace PelteLio.Tests
                 Vector3 position = new Vector3(100, -200, 300);
                 GameTime gameTime = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(0.3));
 
-                // Walking, then standing: both clips exist and play.
+                // Walking, then standing: both clips exist and play; the walk swings the legs.
                 soldier.UpdateSimpleSoldier(gameTime, position, Quaternion.Identity, 1);
+                Vector3 walkingCalf = soldier.boundingSpheres[3].Center;
                 soldier.UpdateSimpleSoldier(gameTime, position, Quaternion.Identity, 2);
                 Assert.Equal("Take 002", soldier.clipName);
+                Assert.True(Vector3.Distance(walkingCalf, soldier.boundingSpheres[3].Center) > 2);
 
                 // Head sphere above the body sphere, the body at a man's chest height.
                 Assert.True(soldier.boundingSpheres.Length >= 2);
@@ -125,7 +126,12 @@ namespace PelteLio.Tests
                         {
                             Assert.NotNull(part.Effect.Techniques["NoInstancing"]);
                             Assert.NotNull(part.Effect.Parameters["WindTime"]);
-                            Assert.NotNull(part.Effect.Parameters["Texture"].GetValueTexture2D());
+                            Texture2D texture = part.Effect.Parameters["Texture"].GetValueTexture2D();
+                            Color[] texels = new Color[texture.Width * texture.Height];
+                            texture.GetData(texels);
+
+                            // Grass blades are cut out of their texture's magenta.
+                            Assert.Equal(asset.StartsWith("Grass"), Array.Exists(texels, c => c.A == 0));
                         }
             }
         }
