@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content.Pipeline;
 using Microsoft.Xna.Framework.Content.Pipeline.Graphics;
@@ -84,7 +85,7 @@ namespace PelteLio.ContentPipeline
             }
 
             // A stable sort keeps the bone order within one time.
-            keyframes = new List<Keyframe>(System.Linq.Enumerable.OrderBy(keyframes, k => k.Time));
+            keyframes = keyframes.OrderBy(keyframe => keyframe.Time).ToList();
 
             if (keyframes.Count == 0 || animation.Duration <= TimeSpan.Zero)
                 throw new InvalidContentException("Animation '" + animation.Name + "' has no keyframes.");
