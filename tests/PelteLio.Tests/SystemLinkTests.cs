@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using Audio3D;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
 using PelteLio;
@@ -22,6 +23,11 @@ namespace PelteLio.Tests
     {
         public SystemLinkTests()
         {
+            // MonoGame shuts OpenAL down with a disposed game but keeps its flag saying sound is
+            // set up; clearing the flag lets this test's game start it again.
+            FieldInfo systemState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            systemState.SetValue(null, Enum.ToObject(systemState.FieldType, 0));
+
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Environment.SetEnvironmentVariable("PELTELIO_SYSTEMLINK_PORT", ((IPEndPoint)probe.LocalEndpoint).Port.ToString());
