@@ -38,6 +38,23 @@ namespace PelteLio.Tests
         }
 
         [Fact]
+        public void PadTogglesOnlyItsPlayerAndTheLobbyWaitsForEveryone()
+        {
+            using (NetworkSession session = LocalSession(0))
+            {
+                SplitScreenLobby lobby = new SplitScreenLobby(session);
+                InputState input = new InputState();
+                input.CurrentGamePadStates[1] = new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.A);
+
+                lobby.HandleInput(input);
+                lobby.Update(new GameTime(), false, false);
+
+                Assert.Equal(new[] { false, true, false, false }, session.LocalGamers.Select(g => g.IsReady));
+                Assert.Equal(NetworkSessionState.Lobby, session.SessionState);
+            }
+        }
+
+        [Fact]
         public void EachReadyPlayerGetsHisViewportAndTeamsAlternate()
         {
             Rectangle[][] expected =
