@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using PelteLio;
@@ -12,6 +13,20 @@ namespace PelteLio.Tests
 {
     public class SplitScreenTests
     {
+        /// <summary>
+        /// MonoGame shuts OpenAL down when a game is disposed but keeps its flag saying sound is
+        /// initialized, so a later game in the same process could play nothing; clearing the flag
+        /// lets the next sound loaded start OpenAL again.
+        /// </summary>
+        static Game1 StartGame()
+        {
+            FieldInfo systemState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
+            systemState.SetValue(null, Enum.ToObject(systemState.FieldType, 0));
+            Game1 game = new Game1();
+            game.RunOneFrame();
+            return game;
+        }
+
         static NetworkSession LocalSession(int readyPlayers)
         {
             NetworkSession session = NetworkSession.Create(NetworkSessionType.Local, 4, 4);
@@ -67,9 +82,8 @@ namespace PelteLio.Tests
             Program.currentMap = 0;
             Program.gameMode = 0;
 
-            using (Game1 game = new Game1())
+            using (Game1 game = StartGame())
             {
-                game.RunOneFrame();
                 ScreenManager screenManager = game.Components.OfType<ScreenManager>().Single();
 
                 for (int ready = 1; ready <= 4; ready++)
@@ -121,10 +135,9 @@ namespace PelteLio.Tests
             Program.totalGameTimeMilliseconds = 5 * 60000;
             Program.maxKills = 15;
 
-            using (Game1 game = new Game1())
+            using (Game1 game = StartGame())
             using (NetworkSession session = LocalSession(3))
             {
-                game.RunOneFrame();
                 ScreenManager screenManager = game.Components.OfType<ScreenManager>().Single();
                 session.StartGame();
                 screenManager.AddScreen(new SplitScreenGame(session), null);
@@ -149,10 +162,9 @@ namespace PelteLio.Tests
             Program.gameMode = 0;
             Program.totalGameTimeMilliseconds = 1;
 
-            using (Game1 game = new Game1())
+            using (Game1 game = StartGame())
             using (NetworkSession session = LocalSession(4))
             {
-                game.RunOneFrame();
                 ScreenManager screenManager = game.Components.OfType<ScreenManager>().Single();
                 // Everyone is ready, so the lobby starts the match.
                 screenManager.AddScreen(new SplitScreenLobby(session), null);
