@@ -66,6 +66,7 @@ namespace PelteLio
             viewProj = Matrix.Identity;
 
             previousCameraPosition = cameraPosition;
+            prevMouseState = Mouse.GetState();
 
             CreateLookAt();
             ResetZoomValues();
@@ -177,6 +178,12 @@ namespace PelteLio
                 tmpY = -turnUpDownXBOX * gamePadState.ThumbSticks.Right.Y;
             else
                 tmpY = turnUpDownXBOX * gamePadState.ThumbSticks.Right.Y;
+
+            // The mouse turns like the right stick, turnLeftRightPC and turnUpDownPC per pixel moved.
+            MouseState mouseState = Mouse.GetState();
+            tmpX += (Program.invertedAxisX[(int)playerIndex] ? 1 : -1) * turnLeftRightPC * (mouseState.X - prevMouseState.X);
+            tmpY += (Program.invertedAxisY[(int)playerIndex] ? -1 : 1) * turnUpDownPC * (mouseState.Y - prevMouseState.Y);
+            prevMouseState = mouseState;
 
             // Yaw turns the direction vector itself around the up axis, while pitch is kept apart
             // in cameraLookUpDown and only added to the look-at target.

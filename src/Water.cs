@@ -116,7 +116,7 @@ namespace PelteLio
 
             // These are 32-bit indices, which XNA 4.0 supports only on the HiDef profile.
             mIndexBuffer = new IndexBuffer(myGraphicsDevice,
-                typeof(int), indices.Length, BufferUsage.None);
+                IndexElementSize.ThirtyTwoBits, indices.Length, BufferUsage.None);
 
             mIndexBuffer.SetData(indices);
         }

@@ -1,13 +1,11 @@
-using System;
-using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.Net;
 
 namespace Audio3D
 {
-    // SKELETON: to be written.
+    /// <summary>
+    /// Anything a 3D sound can be played from: the AudioManager reads where it is and how it
+    /// moves every frame while its sound plays.
+    /// </summary>
     public interface IAudioEmitter
     {
         Vector3 Position { get; }

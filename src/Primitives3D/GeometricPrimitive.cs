@@ -65,7 +65,7 @@ namespace Primitives3D
                                             vertices.Count, BufferUsage.None);
             vertexBuffer.SetData(vertices.ToArray());
 
-            indexBuffer = new IndexBuffer(graphicsDevice, typeof(ushort), indices.Count, BufferUsage.None);
+            indexBuffer = new IndexBuffer(graphicsDevice, IndexElementSize.SixteenBits, indices.Count, BufferUsage.None);
             indexBuffer.SetData(indices.ToArray());
 
             basicEffect = new BasicEffect(graphicsDevice);
@@ -100,8 +100,8 @@ namespace Primitives3D
         #region Draw
 
         /// <summary>
-        /// Draws the primitive, textured and lit, at the world matrix of each of the first count
-        /// buildings whose type is named typeName.
+        /// Draws the primitive, textured and lit, at the world matrix of each building whose type
+        /// is named typeName among the first count buildings of the list.
         /// </summary>
         public void DrawTextureVerts(List<Building> buildings, string typeName, int count,
                                      Matrix view, Matrix projection, Texture2D texture)
@@ -115,21 +115,19 @@ namespace Primitives3D
             basicEffect.Projection = projection;
             basicEffect.Texture = texture;
 
-            int drawn = 0;
-            foreach (Building building in buildings)
+            // The maps pass their building count: the buildings come first in the list, the
+            // trees after them are never looked at.
+            for (int i = 0; i < count && i < buildings.Count; i++)
             {
-                if (drawn >= count)
-                    break;
-                if (building.GetType().Name != typeName)
+                if (buildings[i].GetType().Name != typeName)
                     continue;
 
-                basicEffect.World = building.world;
+                basicEffect.World = buildings[i].world;
                 foreach (EffectPass pass in basicEffect.CurrentTechnique.Passes)
                 {
                     pass.Apply();
                     graphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, indices.Count / 3);
                 }
-                drawn++;
             }
         }
 
