@@ -48,7 +48,7 @@ namespace PelteLio
             sky = content.Load<Sky>("Maps/CommonResources/sky");
 
             // Load water
-            water = new Water(content, graphicsDevice, new Vector3(0.0f, -350.0f, 0.0f));
+            water = new Water(content, graphicsDevice, new Vector3(0.0f, -400.0f, 0.0f));
 
             // Load barrel model
             barrelModel = content.Load<Model>("Models/Barrels/Barrel");

@@ -22,15 +22,15 @@ namespace PelteLio
         }
 
         /// <summary>
-        /// The trunk in model units (2 wide, 20 high from the foot), moved into world space with
-        /// world. It is both the root box and the "wall" that stops players and bullets.
+        /// The trunk in model units (1.2 wide, 14 high from the foot), moved into world space
+        /// with world. It is both the root box and the "wall" that stops players and bullets.
         /// </summary>
         public override void CreateBoundingBoxes()
         {
             boundingBoxesList = new List<CustomBoundingBox>(2);
 
-            BoundingBox trunk = new BoundingBox(Vector3.Transform(new Vector3(-1.0f, 0.0f, -1.0f), world),
-                                                Vector3.Transform(new Vector3(1.0f, 20.0f, 1.0f), world));
+            BoundingBox trunk = new BoundingBox(Vector3.Transform(new Vector3(-0.6f, 0.0f, -0.6f), world),
+                                                Vector3.Transform(new Vector3(0.6f, 14.0f, 0.6f), world));
 
             boundingBoxesList.Add(new CustomBoundingBox("tree", trunk));
             boundingBoxesList.Add(new CustomBoundingBox("wall", trunk));
