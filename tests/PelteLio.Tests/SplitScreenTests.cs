@@ -11,17 +11,26 @@ using Xunit;
 
 namespace PelteLio.Tests
 {
-    public class SplitScreenTests
+    public class SplitScreenTests : IDisposable
     {
         /// <summary>
         /// MonoGame shuts OpenAL down when a game is disposed but keeps its flag saying sound is
-        /// initialized, so a later game in the same process could play nothing; clearing the flag
-        /// lets the next sound loaded start OpenAL again.
+        /// initialized, so a later game in the same process could play nothing. The flag is
+        /// cleared before and after each test so that the next sound loaded starts OpenAL again.
         /// </summary>
-        static Game1 StartGame()
+        public SplitScreenTests()
+        {
+            Dispose();
+        }
+
+        public void Dispose()
         {
             FieldInfo systemState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
             systemState.SetValue(null, Enum.ToObject(systemState.FieldType, 0));
+        }
+
+        static Game1 StartGame()
+        {
             Game1 game = new Game1();
             game.RunOneFrame();
             return game;
