@@ -219,7 +219,7 @@ namespace Microsoft.Xna.Framework.Net
 
         static IAsyncResult Begin<T>(Func<T> work, AsyncCallback callback, object asyncState)
         {
-            Task<T> task = Task.Factory.StartNew(state => work(), asyncState, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default);
+            Task<T> task = Task.Factory.StartNew(state => work(), asyncState, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
             if (callback != null)
                 task.ContinueWith(done => callback(done), TaskScheduler.Default);
             return task;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using PelteLio;
@@ -13,20 +12,14 @@ namespace PelteLio.Tests
 {
     public class SplitScreenTests : IDisposable
     {
-        /// <summary>
-        /// MonoGame shuts OpenAL down when a game is disposed but keeps its flag saying sound is
-        /// initialized, so a later game in the same process could play nothing. The flag is
-        /// cleared before and after each test so that the next sound loaded starts OpenAL again.
-        /// </summary>
         public SplitScreenTests()
         {
-            Dispose();
+            SoundFlag.Clear();
         }
 
         public void Dispose()
         {
-            FieldInfo systemState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
-            systemState.SetValue(null, Enum.ToObject(systemState.FieldType, 0));
+            SoundFlag.Clear();
         }
 
         static Game1 StartGame()

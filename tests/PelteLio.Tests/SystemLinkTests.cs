@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using Audio3D;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Net;
 using PelteLio;
@@ -21,22 +20,9 @@ namespace PelteLio.Tests
     /// </summary>
     public class SystemLinkTests : IDisposable
     {
-        /// <summary>
-        /// MonoGame shuts OpenAL down with a disposed game but keeps its flag saying sound is set
-        /// up; clearing the flag lets the next game start it again.
-        /// </summary>
-        static void ClearSoundFlag()
-        {
-            FieldInfo systemState = typeof(SoundEffect).GetField("_systemState", BindingFlags.NonPublic | BindingFlags.Static);
-            systemState.SetValue(null, Enum.ToObject(systemState.FieldType, 0));
-        }
-
         public SystemLinkTests()
         {
-            ClearSoundFlag();
-            // This test's thread and a search both hold pool threads while the search's connect
-            // waits for a third; on two cores the pool would add it too late.
-            System.Threading.ThreadPool.SetMinThreads(8, 8);
+            SoundFlag.Clear();
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             Environment.SetEnvironmentVariable("PELTELIO_SYSTEMLINK_PORT", ((IPEndPoint)probe.LocalEndpoint).Port.ToString());
@@ -45,7 +31,7 @@ namespace PelteLio.Tests
 
         public void Dispose()
         {
-            ClearSoundFlag();
+            SoundFlag.Clear();
             Environment.SetEnvironmentVariable("PELTELIO_SYSTEMLINK_PORT", null);
         }
 

@@ -246,6 +246,7 @@ namespace PelteLio.Tests
         [Fact]
         public void AudioManagerDropsEndedSoundsAndKeepsLoopedOnes()
         {
+            SoundFlag.Clear();
             using (Game1 game = StartGame())
             {
                 AudioManager audioManager = new AudioManager(game.Content, 1000.0f, 0.9f);
