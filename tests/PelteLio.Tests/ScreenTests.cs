@@ -29,8 +29,6 @@ namespace PelteLio.Tests
         [Fact]
         public void ControllerSettingsMenuWrapsBothWaysAndFlipsTheAxesCameraReads()
         {
-            // Camera cannot be built yet (its weapon model is not in the content), so the test
-            // stops at the Program.invertedAxisX/Y values that Camera.PlayerInput reads.
             try
             {
                 // Up from the first entry wraps to Back, which cancels the menu.
@@ -58,6 +56,39 @@ namespace PelteLio.Tests
             {
                 System.Array.Clear(Program.invertedAxisX, 0, 4);
                 System.Array.Clear(Program.invertedAxisY, 0, 4);
+            }
+        }
+
+        [Fact]
+        public void InvertedXAxisFlipsTheTurnCameraApplies()
+        {
+            using (Game1 game = new Game1())
+            {
+                Run(game, 1);
+                IMap map = new Valley(game.Content, game.GraphicsDevice);
+                GameTime gameTime = new GameTime(System.TimeSpan.FromSeconds(1), System.TimeSpan.FromSeconds(1.0 / 60));
+                float[] sideways = new float[2];
+                try
+                {
+                    for (int inverted = 0; inverted < 2; inverted++)
+                    {
+                        // The mouse moved 20 pixels to the right since the last frame.
+                        Program.invertedAxisX[0] = inverted == 1;
+                        Camera camera = new Camera(game.Content, Vector3.Zero, Vector3.Forward, Vector3.Up, game.GraphicsDevice);
+                        MouseState now = Mouse.GetState();
+                        camera.prevMouseState = new MouseState(now.X - 20, now.Y, now.ScrollWheelValue, ButtonState.Released,
+                            ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                        camera.PlayerInput(gameTime, map, PlayerIndex.One);
+                        sideways[inverted] = camera.cameraDirection.X;
+                    }
+                }
+                finally
+                {
+                    Program.invertedAxisX[0] = false;
+                }
+
+                Assert.True(sideways[0] > 0.001f);
+                Assert.Equal(-sideways[0], sideways[1], 4);
             }
         }
 
