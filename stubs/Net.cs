@@ -58,7 +58,6 @@ namespace Microsoft.Xna.Framework.Net
     public class PacketWriter : BinaryWriter
     {
         public PacketWriter() : base(new MemoryStream()) { }
-        public int Length { get { return (int)BaseStream.Length; } }
         public void Write(Vector3 value) { Write(value.X); Write(value.Y); Write(value.Z); }
         public void Write(Quaternion value) { Write(value.X); Write(value.Y); Write(value.Z); Write(value.W); }
 
@@ -76,7 +75,6 @@ namespace Microsoft.Xna.Framework.Net
     public class PacketReader : BinaryReader
     {
         public PacketReader() : base(new MemoryStream()) { }
-        public int Length { get { return (int)BaseStream.Length; } }
         public Vector3 ReadVector3() { return new Vector3(ReadSingle(), ReadSingle(), ReadSingle()); }
         public Quaternion ReadQuaternion() { return new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle()); }
 

@@ -38,7 +38,6 @@ namespace Microsoft.Xna.Framework.Net
         // The collections are replaced, never changed, so a loop over one is never disturbed.
         public GamerCollection<LocalNetworkGamer> LocalGamers { get; private set; }
         public GamerCollection<NetworkGamer> AllGamers { get; private set; }
-        public GamerCollection<NetworkGamer> RemoteGamers { get; private set; }
         public NetworkGamer Host { get; private set; }
         public bool IsHost { get; private set; }
         public NetworkSessionState SessionState { get; private set; }
@@ -195,13 +194,6 @@ namespace Microsoft.Xna.Framework.Net
             connection.StartReading(session.inbox);
             return session;
         }
-
-        public static IAsyncResult BeginCreate(NetworkSessionType sessionType, int maxLocalGamers, int maxGamers, AsyncCallback callback, object asyncState)
-        {
-            return Begin(() => Create(sessionType, maxLocalGamers, maxGamers), callback, asyncState);
-        }
-
-        public static NetworkSession EndCreate(IAsyncResult result) { return End<NetworkSession>(result); }
 
         public static IAsyncResult BeginFind(NetworkSessionType sessionType, int maxLocalGamers, AsyncCallback callback, object asyncState)
         {
@@ -608,7 +600,6 @@ namespace Microsoft.Xna.Framework.Net
         {
             AllGamers = new GamerCollection<NetworkGamer>(gamers);
             LocalGamers = new GamerCollection<LocalNetworkGamer>(gamers.OfType<LocalNetworkGamer>().ToList());
-            RemoteGamers = new GamerCollection<NetworkGamer>(gamers.Where(gamer => !gamer.IsLocal).ToList());
         }
 
         #endregion

@@ -13,7 +13,7 @@ namespace Primitives3D
     /// InitializeTexturePrimitive to build the device buffers. DrawTextureVerts draws the shape
     /// once per building of one type, at that building's world matrix.
     /// </summary>
-    public abstract class GeometricPrimitive : IDisposable
+    public abstract class GeometricPrimitive
     {
         #region Fields
 
@@ -41,14 +41,6 @@ namespace Primitives3D
             indices.Add((ushort)index);
         }
 
-        /// <summary>
-        /// The index of the next vertex to be added.
-        /// </summary>
-        protected int CurrentVertex
-        {
-            get { return vertices.Count; }
-        }
-
         public int VertexCount
         {
             get { return vertices.Count; }
@@ -72,27 +64,6 @@ namespace Primitives3D
             basicEffect.EnableDefaultLighting();
             basicEffect.PreferPerPixelLighting = false;
             basicEffect.TextureEnabled = true;
-        }
-
-        ~GeometricPrimitive()
-        {
-            Dispose(false);
-        }
-
-        public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                if (vertexBuffer != null) vertexBuffer.Dispose();
-                if (indexBuffer != null) indexBuffer.Dispose();
-                if (basicEffect != null) basicEffect.Dispose();
-            }
         }
 
         #endregion

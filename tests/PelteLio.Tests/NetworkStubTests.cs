@@ -89,7 +89,7 @@ namespace PelteLio.Tests
             Assert.Equal(host.AllGamers.Select(g => g.Id), joiner.AllGamers.Select(g => g.Id));
             Assert.Equal(2, joiner.AllGamers.Select(g => g.Id).Distinct().Count());
             Assert.Equal(host.Host.Id, joiner.Host.Id);
-            Assert.Equal(joiner.LocalGamers[0].Id, host.RemoteGamers.Single().Id);
+            Assert.Equal(joiner.LocalGamers[0].Id, host.AllGamers.Single(g => !g.IsLocal).Id);
             Assert.Equal(host.AllGamers.Select(g => g.Id), joinedOnHost.Select(g => g.Id));
             Assert.Equal(2, Find(host).Single().CurrentGamerCount);
         }
@@ -110,7 +110,7 @@ namespace PelteLio.Tests
                 writer.Write(i);
                 writer.Write(new Vector3(i, 2, 3));
                 client.SendData(writer, SendDataOptions.InOrder, joiner.Host);
-                Assert.Equal(0, writer.Length);
+                Assert.Equal(0, writer.BaseStream.Length);
             }
             Assert.True(PumpUntil(() => server.IsDataAvailable, host));
             for (byte i = 0; i < 3; i++)
