@@ -38,20 +38,6 @@ namespace SkinnedModelLibrary
             skinTransforms = new Matrix[skinningData.BindPose.Count];
         }
 
-        #region Properties
-
-        public AnimationClip CurrentClip
-        {
-            get { return currentClipValue; }
-        }
-
-        public TimeSpan CurrentTime
-        {
-            get { return currentTimeValue; }
-        }
-
-        #endregion
-
         /// <summary>
         /// Starts a clip from its beginning, in the bind pose.
         /// </summary>

@@ -42,7 +42,5 @@ namespace Microsoft.Xna.Framework.GamerServices
                                          new SignedInGamer(PlayerIndex.Three), new SignedInGamer(PlayerIndex.Four) })
         {
         }
-
-        public SignedInGamer this[PlayerIndex index] { get { return this[(int)index]; } }
     }
 }

@@ -12,7 +12,7 @@ namespace Microsoft.Xna.Framework.Net
 {
     public enum NetworkSessionType { Local, SystemLink }
     public enum NetworkSessionState { Lobby, Playing, Ended }
-    [Flags] public enum SendDataOptions { None = 0, Reliable = 1, InOrder = 2, ReliableInOrder = 3 }
+    [Flags] public enum SendDataOptions { Reliable = 1, InOrder = 2, ReliableInOrder = 3 }
     public enum NetworkSessionEndReason { ClientSignedOut, HostEndedSession, RemovedByHost, Disconnected }
     public enum NetworkSessionJoinError { SessionNotFound, SessionNotJoinable, SessionFull }
 
@@ -29,7 +29,6 @@ namespace Microsoft.Xna.Framework.Net
 
     public class GamerJoinedEventArgs : EventArgs { public NetworkGamer Gamer { get; internal set; } }
     public class GamerLeftEventArgs : EventArgs { public NetworkGamer Gamer { get; internal set; } }
-    public class GameStartedEventArgs : EventArgs { }
     public class GameEndedEventArgs : EventArgs { }
     public class NetworkSessionEndedEventArgs : EventArgs { public NetworkSessionEndReason EndReason { get; internal set; } }
 

@@ -60,7 +60,6 @@ namespace Microsoft.Xna.Framework.Net
 
         public event EventHandler<GamerJoinedEventArgs> GamerJoined;
         public event EventHandler<GamerLeftEventArgs> GamerLeft;
-        public event EventHandler<GameStartedEventArgs> GameStarted;
         public event EventHandler<GameEndedEventArgs> GameEnded;
         public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
 
@@ -107,7 +106,7 @@ namespace Microsoft.Xna.Framework.Net
 
         /// <summary>Asks the host at the settings' address for its session; lists it while it is
         /// in the lobby. Nobody answering there means no session.</summary>
-        public static AvailableNetworkSessionCollection Find(NetworkSessionType sessionType, int maxLocalGamers)
+        static AvailableNetworkSessionCollection Find(NetworkSessionType sessionType, int maxLocalGamers)
         {
             List<AvailableNetworkSession> found = new List<AvailableNetworkSession>();
             if (sessionType == NetworkSessionType.SystemLink)
@@ -143,7 +142,7 @@ namespace Microsoft.Xna.Framework.Net
         }
 
         /// <summary>Joins a found session with the first signed-in profiles as local gamers.</summary>
-        public static NetworkSession Join(AvailableNetworkSession availableSession)
+        static NetworkSession Join(AvailableNetworkSession availableSession)
         {
             const string gone = "The session is no longer available.";
             SystemLinkConnection connection;
@@ -197,24 +196,22 @@ namespace Microsoft.Xna.Framework.Net
 
         public static IAsyncResult BeginFind(NetworkSessionType sessionType, int maxLocalGamers, AsyncCallback callback, object asyncState)
         {
-            return Begin(() => Find(sessionType, maxLocalGamers), callback, asyncState);
+            return Begin(() => Find(sessionType, maxLocalGamers));
         }
 
         public static AvailableNetworkSessionCollection EndFind(IAsyncResult result) { return End<AvailableNetworkSessionCollection>(result); }
 
         public static IAsyncResult BeginJoin(AvailableNetworkSession availableSession, AsyncCallback callback, object asyncState)
         {
-            return Begin(() => Join(availableSession), callback, asyncState);
+            return Begin(() => Join(availableSession));
         }
 
         public static NetworkSession EndJoin(IAsyncResult result) { return End<NetworkSession>(result); }
 
-        static IAsyncResult Begin<T>(Func<T> work, AsyncCallback callback, object asyncState)
+        /// <summary>Runs the work on a thread of its own (callers pass no callback).</summary>
+        static IAsyncResult Begin<T>(Func<T> work)
         {
-            Task<T> task = Task.Factory.StartNew(state => work(), asyncState, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
-            if (callback != null)
-                task.ContinueWith(done => callback(done), TaskScheduler.Default);
-            return task;
+            return Task.Factory.StartNew(work, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
         /// <summary>The result, or the operation's own exception.</summary>
@@ -476,7 +473,6 @@ namespace Microsoft.Xna.Framework.Net
         void BeginPlaying()
         {
             SessionState = NetworkSessionState.Playing;
-            pendingEvents.Add(() => GameStarted?.Invoke(this, new GameStartedEventArgs()));
         }
 
         /// <summary>Back in the lobby nobody is ready until he says so again.</summary>
