@@ -29,32 +29,32 @@ namespace PelteLio
             boundingBoxesList = new List<CustomBoundingBox>(12);
 
             //cube 1
-            boundingBoxesList.Add(new CustomBoundingBox("building", new BoundingBox(Vector3.Transform(new Vector3(-220, -40, -110), world), Vector3.Transform(new Vector3(220, 130, 120),world))));
+            boundingBoxesList.Add(new CustomBoundingBox("building", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-220, -40, -110), world), Vector3.Transform(new Vector3(220, 130, 120),world) })));
             //cube 2
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-210, -40, 90), world), Vector3.Transform(new Vector3(-140, 110, 110), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-210, -40, 90), world), Vector3.Transform(new Vector3(-140, 110, 110), world) })));
             //cube 3
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-50, -40, 90), world), Vector3.Transform(new Vector3(210, 110, 110), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-50, -40, 90), world), Vector3.Transform(new Vector3(210, 110, 110), world) })));
             //cube 4
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(190, -40, -90), world), Vector3.Transform(new Vector3(210, 110, 90), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(190, -40, -90), world), Vector3.Transform(new Vector3(210, 110, 90), world) })));
             //cube 5
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-210, -40, -90), world), Vector3.Transform(new Vector3(-190, 110, 90), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-210, -40, -90), world), Vector3.Transform(new Vector3(-190, 110, 90), world) })));
             //cube 6
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-210, -40, -110), world), Vector3.Transform(new Vector3(-150, 110, -90), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-210, -40, -110), world), Vector3.Transform(new Vector3(-150, 110, -90), world) })));
             //cube 7
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-150, -40, -110), world), Vector3.Transform(new Vector3(150, 40, -90), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-150, -40, -110), world), Vector3.Transform(new Vector3(150, 40, -90), world) })));
             //cube 8
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-20, 40, -110), world), Vector3.Transform(new Vector3(20, 80, -90), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-20, 40, -110), world), Vector3.Transform(new Vector3(20, 80, -90), world) })));
             //cube 9
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-150, 80, -110), world), Vector3.Transform(new Vector3(150, 110, -90), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-150, 80, -110), world), Vector3.Transform(new Vector3(150, 110, -90), world) })));
             //cube 10
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(150, -40, -110), world), Vector3.Transform(new Vector3(210, 110, -90), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(150, -40, -110), world), Vector3.Transform(new Vector3(210, 110, -90), world) })));
       
           
             //cube 11
-            boundingBoxesList.Add(new CustomBoundingBox("roof", new BoundingBox(Vector3.Transform(new Vector3(-220, 110, -120), world), Vector3.Transform(new Vector3(220, 130, 120), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("roof", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-220, 110, -120), world), Vector3.Transform(new Vector3(220, 130, 120), world) })));
 
             //cube 12
-            boundingBoxesList.Add(new CustomBoundingBox("floor", new BoundingBox(Vector3.Transform(new Vector3(-200, -40, -100), world), Vector3.Transform(new Vector3(200, 0, 100), world))));
+            boundingBoxesList.Add(new CustomBoundingBox("floor", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-200, -40, -100), world), Vector3.Transform(new Vector3(200, 0, 100), world) })));
         }
 
         //used to determine how many cubePrimitives the body has

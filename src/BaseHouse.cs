@@ -28,109 +28,109 @@ namespace PelteLio
             // Create a new list for collision boxes
             boundingBoxesList = new List<CustomBoundingBox>(17);
 
-            // After a rotation the transformed corners may not stay in min/max order, because
-            // BoundingBox takes the two corners as given.
+            // After a rotation the transformed corners may not stay in min/max order, so each box
+            // is made from the two points rather than taking them as min and max.
             Matrix worldMatrix = world;
 
             // Building box
             boundingBoxesList.Add(
                 new CustomBoundingBox("building",
-                    new BoundingBox(Vector3.Transform(new Vector3(-310.0f, -150.0f, -310.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(320.0f, 200.0f, 425.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-310.0f, -150.0f, -310.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(320.0f, 200.0f, 425.0f), worldMatrix) })));
             
             // Left wall
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(-310.0f, -80.0f, 290.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(110.0f, 150.0f, 310.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-310.0f, -80.0f, 290.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(110.0f, 150.0f, 310.0f), worldMatrix) })));
 
             // Front wall
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(250.0f, -80.0f, 290.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(310.0f, 150.0f, 310.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(250.0f, -80.0f, 290.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(310.0f, 150.0f, 310.0f), worldMatrix) })));
 
             // Right wall
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(290.0f, -80.0f, -290.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(310.0f, 150.0f, 290.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(290.0f, -80.0f, -290.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(310.0f, 150.0f, 290.0f), worldMatrix) })));
 
             // Back wall left
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(-310.0f, -80.0f, -290.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(-290.0f, 150.0f, 290.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-310.0f, -80.0f, -290.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(-290.0f, 150.0f, 290.0f), worldMatrix) })));
 
             // Back wall right
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(-310.0f, -80.0f, -310.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(-150.0f, 150.0f, -290.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-310.0f, -80.0f, -310.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(-150.0f, 150.0f, -290.0f), worldMatrix) })));
 
             // Back wall lower
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(-150.0f, -80.0f, -310.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(150.0f, 40.0f, -290.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-150.0f, -80.0f, -310.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(150.0f, 40.0f, -290.0f), worldMatrix) })));
 
             // Window lower
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(-50.0f, 40.0f, -310.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(50.0f, 120.0f, -290.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-50.0f, 40.0f, -310.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(50.0f, 120.0f, -290.0f), worldMatrix) })));
 
             // Window upper
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(-150.0f, 120.0f, -310.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(150.0f, 150.0f, -290.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-150.0f, 120.0f, -310.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(150.0f, 150.0f, -290.0f), worldMatrix) })));
 
             // Back wall
             boundingBoxesList.Add(
                 new CustomBoundingBox("wall",
-                    new BoundingBox(Vector3.Transform(new Vector3(150.0f, -80.0f, -310.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(310.0f, 150.0f, -290.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(150.0f, -80.0f, -310.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(310.0f, 150.0f, -290.0f), worldMatrix) })));
 
             // Roof box
             boundingBoxesList.Add(
                 new CustomBoundingBox("roof",
-                    new BoundingBox(Vector3.Transform(new Vector3(-320.0f, 150.0f, -320.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(320.0f, 200.0f, 320.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-320.0f, 150.0f, -320.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(320.0f, 200.0f, 320.0f), worldMatrix) })));
 
             // Floor
             boundingBoxesList.Add(
                 new CustomBoundingBox("floor",
-                    new BoundingBox(Vector3.Transform(new Vector3(-300.0f, -150.0f, -300.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(300.0f, 0.0f, 300.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-300.0f, -150.0f, -300.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(300.0f, 0.0f, 300.0f), worldMatrix) })));
 
             // Stairs
             boundingBoxesList.Add(
                 new CustomBoundingBox("floor",
-                    new BoundingBox(Vector3.Transform(new Vector3(110.0f, -50.0f, 300.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(250.0f, -25.0f, 325.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(110.0f, -50.0f, 300.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(250.0f, -25.0f, 325.0f), worldMatrix) })));
 
             // Stair steps drop 25 units in height and reach 25 units further out each time, ending
             // at Z 425, which matches the building box.
             boundingBoxesList.Add(
                 new CustomBoundingBox("floor",
-                    new BoundingBox(Vector3.Transform(new Vector3(110.0f, -75.0f, 300.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(250.0f, -50.0f, 350.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(110.0f, -75.0f, 300.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(250.0f, -50.0f, 350.0f), worldMatrix) })));
 
             boundingBoxesList.Add(
                 new CustomBoundingBox("floor",
-                    new BoundingBox(Vector3.Transform(new Vector3(110.0f, -100.0f, 300.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(250.0f, -75.0f, 375.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(110.0f, -100.0f, 300.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(250.0f, -75.0f, 375.0f), worldMatrix) })));
 
             boundingBoxesList.Add(
                 new CustomBoundingBox("floor",
-                    new BoundingBox(Vector3.Transform(new Vector3(110.0f, -125.0f, 300.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(250.0f, -100.0f, 400.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(110.0f, -125.0f, 300.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(250.0f, -100.0f, 400.0f), worldMatrix) })));
 
             boundingBoxesList.Add(
                 new CustomBoundingBox("floor",
-                    new BoundingBox(Vector3.Transform(new Vector3(110.0f, -150.0f, 300.0f), worldMatrix),
-                    Vector3.Transform(new Vector3(250.0f, -125.0f, 425.0f), worldMatrix))));
+                    BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(110.0f, -150.0f, 300.0f), worldMatrix),
+                    Vector3.Transform(new Vector3(250.0f, -125.0f, 425.0f), worldMatrix) })));
         }
 
         /// <param name="graphicsDevice"></param>

@@ -31,14 +31,14 @@ namespace PelteLio
             // Corners are given in local units and moved into world space with the building's
             // world matrix.
             Matrix boxMatrix = world;
-            boundingBoxesList.Add(new CustomBoundingBox("structure", new BoundingBox(Vector3.Transform(new Vector3(-150.0f, 0, -150.0f), boxMatrix),
-                                                                                               Vector3.Transform(new Vector3(150.0f, 140.0f, 150.0f), boxMatrix))));
+            boundingBoxesList.Add(new CustomBoundingBox("structure", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-150.0f, 0, -150.0f), boxMatrix),
+                                                                                               Vector3.Transform(new Vector3(150.0f, 140.0f, 150.0f), boxMatrix) })));
 
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-150.0f, 0, -10.0f), boxMatrix),
-                                                                                               Vector3.Transform(new Vector3(150.0f, 140.0f, 10.0f), boxMatrix))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-150.0f, 0, -10.0f), boxMatrix),
+                                                                                               Vector3.Transform(new Vector3(150.0f, 140.0f, 10.0f), boxMatrix) })));
 
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-10.0f, 0, -150.0f), boxMatrix),
-                                                                                               Vector3.Transform(new Vector3(10.0f, 140.0f, 150.0f), boxMatrix))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-10.0f, 0, -150.0f), boxMatrix),
+                                                                                               Vector3.Transform(new Vector3(10.0f, 140.0f, 150.0f), boxMatrix) })));
         }
 
         /// <summary>

@@ -37,21 +37,21 @@ namespace PelteLio
             boundingBoxesList = new List<CustomBoundingBox>(9);
 
             Matrix matrix = world;
-            // Corners are transformed one by one, so only rotations of multiples of 90 degrees
-            // keep Min and Max in order; other angles may give an inverted box.
-            boundingBoxesList.Add(new CustomBoundingBox("house", new BoundingBox(Vector3.Transform(new Vector3(-576, -32, -320), matrix), Vector3.Transform(new Vector3(320, 320, 320), matrix))));
+            // Corners are transformed one by one and the box is made from both, so rotations of
+            // multiples of 90 degrees give the exact box; other angles would need all eight.
+            boundingBoxesList.Add(new CustomBoundingBox("house", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-576, -32, -320), matrix), Vector3.Transform(new Vector3(320, 320, 320), matrix) })));
 
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-544, -32, -288), matrix), Vector3.Transform(new Vector3(-512, 320, 288), matrix))));
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-512, -32, -288), matrix), Vector3.Transform(new Vector3(288, 320, -256), matrix))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-544, -32, -288), matrix), Vector3.Transform(new Vector3(-512, 320, 288), matrix) })));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-512, -32, -288), matrix), Vector3.Transform(new Vector3(288, 320, -256), matrix) })));
 
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(0, -32, 224), matrix), Vector3.Transform(new Vector3(256, 320, 288), matrix))));
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-512, -32, 224), matrix), Vector3.Transform(new Vector3(-160, 320, 288), matrix))));
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(-256, 0, -95), matrix), Vector3.Transform(new Vector3(-224, 320, 260), matrix))));
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(256, -32, 224), matrix), Vector3.Transform(new Vector3(288, 320, 288), matrix))));
-            boundingBoxesList.Add(new CustomBoundingBox("wall", new BoundingBox(Vector3.Transform(new Vector3(256, -32, -288), matrix), Vector3.Transform(new Vector3(288, 320, 64), matrix))));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(0, -32, 224), matrix), Vector3.Transform(new Vector3(256, 320, 288), matrix) })));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-512, -32, 224), matrix), Vector3.Transform(new Vector3(-160, 320, 288), matrix) })));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-256, 0, -95), matrix), Vector3.Transform(new Vector3(-224, 320, 260), matrix) })));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(256, -32, 224), matrix), Vector3.Transform(new Vector3(288, 320, 288), matrix) })));
+            boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(256, -32, -288), matrix), Vector3.Transform(new Vector3(288, 320, 64), matrix) })));
 
             // The floor top is at model Y 0, which the camera uses as the standing height inside.
-            boundingBoxesList.Add(new CustomBoundingBox("floor", new BoundingBox(Vector3.Transform(new Vector3(-512, -32, -256), matrix), Vector3.Transform(new Vector3(256, 0, 256), matrix))));
+            boundingBoxesList.Add(new CustomBoundingBox("floor", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-512, -32, -256), matrix), Vector3.Transform(new Vector3(256, 0, 256), matrix) })));
         }
 
         /// <summary>

@@ -33,10 +33,11 @@ namespace PelteLio
             Matrix cameraMatrix = Matrix.Invert(view);
 
             // The camera's Right is passed as the forward direction. The (1, -7, 2) offset is
-            // applied after the world matrix, so it is in world axes, not camera axes.
+            // turned with the camera, so it is in camera axes (right, up, back) and the weapon
+            // keeps its place in the view whichever way the camera looks.
             Matrix cannonWorld = Matrix.CreateScale(0.4f) *  Matrix.CreateWorld(cameraMatrix.Translation,
                                                            cameraMatrix.Right,
-                                                           cameraMatrix.Up) * Matrix.CreateTranslation(1, -7, 2);
+                                                           cameraMatrix.Up) * Matrix.CreateTranslation(Vector3.TransformNormal(new Vector3(1, -7, 2), cameraMatrix));
 
             // Draw the model.
             foreach (ModelMesh mesh in weapon.Meshes)

@@ -57,7 +57,7 @@ namespace Primitives3D
 			AddVertex(one, new Vector3(0, 1, 0), new Vector2(0, 1) * texCoordScale);
 			AddVertex(two, new Vector3(0, 1, 0), new Vector2(0, 0) * texCoordScale);
 			AddVertex(three, new Vector3(0, 1, 0), new Vector2(1, 0) * texCoordScale);
-			AddVertex(four, new Vector3(10, 1, 0), new Vector2(1, 1) * texCoordScale);
+			AddVertex(four, new Vector3(0, 1, 0), new Vector2(1, 1) * texCoordScale);
 
 			// Create the bottom face.
             one = new Vector3(maxPoint.X, maxPoint.Y, maxPoint.Z);

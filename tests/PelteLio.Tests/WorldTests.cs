@@ -105,6 +105,12 @@ namespace PelteLio.Tests
                 Assert.Equal(24, cube.VertexCount);
                 Assert.Equal(36, cube.IndexCount);
 
+                // The four corners of a face share its normal, so the face is lit evenly.
+                List<VertexPositionNormalTexture> vertices = (List<VertexPositionNormalTexture>)typeof(GeometricPrimitive)
+                    .GetField("vertices", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cube);
+                for (int corner = 0; corner < 24; corner++)
+                    Assert.Equal(vertices[corner / 4 * 4].Normal, vertices[corner].Normal);
+
                 Texture2D white = new Texture2D(device, 1, 1);
                 white.SetData(new[] { Color.White });
                 Matrix view = Matrix.CreateLookAt(new Vector3(0, 0, 100), Vector3.Zero, Vector3.Up);
@@ -155,6 +161,18 @@ namespace PelteLio.Tests
                 float? distance = hills.CollisionWithBuildings(new Ray(house + new Vector3(0, 80, 0), Vector3.Backward));
                 Assert.Equal(290, distance.Value, 2);
                 Assert.Equal(float.MaxValue, hills.CollisionWithBuildings(new Ray(house + new Vector3(0, 5000, 0), Vector3.Up)).Value);
+
+                // Turned a quarter or half turn, every kind of building keeps boxes whose Min is
+                // below their Max, and the turned base house still gives its floor and stairs.
+                foreach (float turn in new[] { MathHelper.PiOver2, MathHelper.Pi })
+                    foreach (Building turned in new Building[] { new Barack(house, new Vector3(0, turn, 0), 1f), new BaseHouse(house, new Vector3(0, turn, 0), 1f),
+                                                                 new CrossWalls(house, new Vector3(0, turn, 0), 1f), new FortrestBuilding(house, new Vector3(0, turn, 0), 1f),
+                                                                 new House(house, new Vector3(0, turn, 0), 1f) })
+                        foreach (CustomBoundingBox box in turned.boundingBoxesList)
+                            Assert.True(Vector3.Min(box.boundingBox.Min, box.boundingBox.Max) == box.boundingBox.Min, turned.GetType().Name);
+                hills.buildings[0] = new BaseHouse(house, new Vector3(0, MathHelper.Pi, 0), 1f);
+                Assert.Equal("floor", CollisionAt(hills, house + new Vector3(0, 80, 0)).name);
+                Assert.Equal("floor", CollisionAt(hills, house + new Vector3(-180, -40, -360)).name);
             }
         }
 
@@ -195,7 +213,46 @@ namespace PelteLio.Tests
                 camera.cameraPosition = house + new Vector3(0, 80, 295);
                 camera.PlayerInput(gameTime, hills, PlayerIndex.One);
                 Assert.Equal(inside + new Vector3(1, 0, -1), camera.cameraPosition);
+
+                // Turned around, the camera still has its weapon in the same place in the view.
+                Rectangle[] weapon = new Rectangle[2];
+                foreach (int turned in new[] { 0, 1 })
+                {
+                    camera.cameraDirection = turned == 0 ? Vector3.Forward : Vector3.Backward;
+                    camera.CreateLookAt();
+                    GraphicsDevice device = game.GraphicsDevice;
+                    device.Clear(Color.Black);
+                    device.DepthStencilState = DepthStencilState.Default;
+                    device.RasterizerState = RasterizerState.CullCounterClockwise;
+                    camera.DrawPlayerWeapon();
+                    weapon[turned] = DrawnArea(device);
+                }
+                Assert.False(weapon[0].IsEmpty);
+                Assert.InRange(weapon[1].Left, weapon[0].Left - 2, weapon[0].Left + 2);
+                Assert.InRange(weapon[1].Top, weapon[0].Top - 2, weapon[0].Top + 2);
+                Assert.InRange(weapon[1].Right, weapon[0].Right - 2, weapon[0].Right + 2);
             }
+        }
+
+        /// <summary>
+        /// The smallest rectangle holding every pixel of the back buffer that is not black.
+        /// </summary>
+        private static Rectangle DrawnArea(GraphicsDevice device)
+        {
+            int width = device.PresentationParameters.BackBufferWidth;
+            Color[] pixels = new Color[width * device.PresentationParameters.BackBufferHeight];
+            device.GetBackBufferData(pixels);
+            int left = int.MaxValue, top = int.MaxValue, right = -1, bottom = -1;
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                if (pixels[i] == Color.Black)
+                    continue;
+                left = Math.Min(left, i % width);
+                right = Math.Max(right, i % width + 1);
+                top = Math.Min(top, i / width);
+                bottom = Math.Max(bottom, i / width + 1);
+            }
+            return right < 0 ? Rectangle.Empty : new Rectangle(left, top, right - left, bottom - top);
         }
 
         [Fact]
