@@ -484,10 +484,9 @@ namespace PelteLio
 								// The returned index is what is sent to other players so they
 								// remove the same barrel.
 								whichIsRemoved = (byte)w;
-								// The break only ends the sphere loop, so one attack can collect
-								// several barrels in one call, but only the last index is
-								// returned.
-								break;
+								// One barrel a call, so each index reaches the others; another
+								// barrel under the attack is collected on the next call.
+								return whichIsRemoved;
 							}
 						}
 					}

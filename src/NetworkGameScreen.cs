@@ -219,11 +219,13 @@ namespace PelteLio
                     }
                 }
 
-                // The !IsExiting check stops the lobby load from being started again once this
-                // screen is leaving.
+                // Once the host has ended the match (the session is back in its lobby) or the
+                // session has ended, the lobby takes over; it leaves an ended session for the main
+                // menu. The !IsExiting check stops the lobby load from being started again once
+                // this screen is leaving.
                 if (networkSession != null && !IsExiting)
                 {
-                    if (networkSession.SessionState == NetworkSessionState.Ended)
+                    if (networkSession.SessionState != NetworkSessionState.Playing)
                     {
                         LoadingScreen.Load(ScreenManager, true, null, new BackgroundScreen(), new LobbyScreen(networkSession));
                     }

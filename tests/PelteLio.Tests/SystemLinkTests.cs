@@ -124,6 +124,11 @@ namespace PelteLio.Tests
                     bool[] joinerTeams = joiner.AllGamers.OrderBy(g => g.Id).Select(g => ((NetworkPlayerProfile)g.Tag).isAttacking).ToArray();
                     Assert.Equal(hostTeams, joinerTeams);
                     Assert.Equal(new[] { false, true }, hostTeams);
+
+                    // The host ends the match: both match screens give way to the lobby.
+                    host.EndGame();
+                    Until(() => hostScreens.GetScreens().OfType<LobbyScreen>().Any() &&
+                                joinerScreens.GetScreens().OfType<LobbyScreen>().Any(), game.RunOneFrame);
                 }
             }
         }
@@ -154,8 +159,8 @@ namespace PelteLio.Tests
                     Camera joinerCamera = joinerLogic.SetUpNetworkGameCamera(game.GraphicsDevice);
                     DynamicResourcesManager hostShots = new DynamicResourcesManager(game.Content, game.GraphicsDevice, host);
                     DynamicResourcesManager joinerShots = new DynamicResourcesManager(game.Content, game.GraphicsDevice, joiner);
-                    TestMap hostMap = new TestMap(game, 1);
-                    TestMap joinerMap = new TestMap(game, 1);
+                    TestMap hostMap = new TestMap(game, 2);
+                    TestMap joinerMap = new TestMap(game, 2);
 
                     NetworkGamer joinerOnHost = host.FindGamerById(joiner.LocalGamers[0].Id);
                     NetworkGamer hostOnJoiner = joiner.FindGamerById(host.LocalGamers[0].Id);
@@ -164,8 +169,10 @@ namespace PelteLio.Tests
                     NetworkPlayerProfile runner = (NetworkPlayerProfile)joinerOnHost.Tag;
                     runner.rotation = Quaternion.Identity;
                     runner.UpdatePlayerProfile(gameTime, audioManager);
-                    hostMap.items[0] = new Barrel(runner.soldier.boundingSpheres[0].Center, Vector3.Zero, 1);
-                    joinerMap.items[0] = new Barrel(runner.soldier.boundingSpheres[0].Center, Vector3.Zero, 1);
+                    // Two barrels under him, both collected and both gone on the joiner's map.
+                    foreach (TestMap map in new[] { hostMap, joinerMap })
+                        for (int i = 0; i < 2; i++)
+                            map.items[i] = new Barrel(runner.soldier.boundingSpheres[0].Center, Vector3.Zero, 1);
 
                     // The joiner's bullet is about to hit the host's soldier.
                     NetworkPlayerProfile victim = (NetworkPlayerProfile)hostOnJoiner.Tag;
@@ -175,7 +182,7 @@ namespace PelteLio.Tests
                     List<Bullet> bullets = (List<Bullet>)typeof(DynamicResourcesManager).GetField("bullets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(joinerShots);
                     bullets.Add(new Bullet(target - Vector3.UnitZ * 20, Vector3.UnitZ, 200f));
 
-                    Until(() => hostCamera.isDead && joinerMap.numberOfBarrels == 0 && joinerCamera.collectedBarrels == 1, () =>
+                    Until(() => hostCamera.isDead && hostMap.numberOfBarrels == 0 && joinerCamera.collectedBarrels == 2, () =>
                     {
                         hostLogic.UpdateGameMode(gameTime, hostCamera, hostShots, hostMap, audioManager);
                         joinerLogic.UpdateGameMode(gameTime, joinerCamera, joinerShots, joinerMap, audioManager);
@@ -185,7 +192,8 @@ namespace PelteLio.Tests
                     Assert.True(((NetworkPlayerProfile)host.LocalGamers[0].Tag).isDead);
                     Assert.Equal(1, joinerCamera.numberOfKills);
                     Assert.Null(joinerMap.items[0]);
-                    Assert.Equal(0, hostMap.numberOfBarrels);
+                    Assert.Null(joinerMap.items[1]);
+                    Assert.Equal(0, joinerMap.numberOfBarrels);
                 }
             }
         }
