@@ -96,9 +96,9 @@ namespace PelteLio
                 CellSpacing, CellSpacing, Vector3.Zero, out tri_verts, out indices);
 
             // Set the position and texture coordinates
-            for (int i = 0; i < Width; i++)
+            for (int i = 0; i < Height; i++)
             {
-                for (int j = 0; j < Height; j++)
+                for (int j = 0; j < Width; j++)
                 {
                     // GenTriGrid stores vertices row by row with Width vertices per row, so the
                     // row stride here is Width. For example, row 1, column 0 is index 65.
@@ -108,6 +108,10 @@ namespace PelteLio
                         new Vector2((float)j / Width, (float)i / Height);
                 }
             }
+
+            // A second call replaces the buffers of the first.
+            if (mVertexBuffer != null) mVertexBuffer.Dispose();
+            if (mIndexBuffer != null) mIndexBuffer.Dispose();
 
             mVertexBuffer = new VertexBuffer(myGraphicsDevice,
                 VertexPositionTexture.VertexDeclaration, verts.Length,

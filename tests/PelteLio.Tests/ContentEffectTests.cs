@@ -88,6 +88,10 @@ namespace PelteLio.Tests
                 game.RunOneFrame();
                 GraphicsDevice device = game.GraphicsDevice;
                 Water water = new Water(game.Content, device, new Vector3(0, -300, 0));
+                // A grid wider than it is deep is built again before drawing.
+                water.Width = 9;
+                water.Height = 5;
+                water.Initialize();
                 Matrix projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, device.Viewport.AspectRatio, 1, 1000);
 
                 device.Clear(Color.Black);
