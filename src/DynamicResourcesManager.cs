@@ -101,7 +101,8 @@ namespace PelteLio
 
         public void CollisionWithStaticObjects(IMap currentMap)
         {
-            for (int index = 0; index < bullets.Count; index++)
+            // From the end, so a removal does not move the next bullet into the index just seen.
+            for (int index = bullets.Count - 1; index >= 0; index--)
             {
                 // The play area is ±5000 on Y and ±8000 on X and Z.
                 if (bullets[index].bulletPosition.Y > 5000f || bullets[index].bulletPosition.Y < -5000f)
@@ -127,8 +128,9 @@ namespace PelteLio
             bool result = false;
             if (!player.isDead)
             {
-                for (int index = 0; index < bullets.Count; index++)
+                for (int index = bullets.Count - 1; index >= 0; index--)
                 {
+                    bool hit = false;
                     Vector3 value = bullets[index].bulletPosition;
                     Vector3 value2 = bullets[index].bulletDirection;
                     value2.Normalize();
@@ -145,14 +147,14 @@ namespace PelteLio
                         // than the building.
                         if (num2.GetValueOrDefault() < num3.GetValueOrDefault() && num2 != null && num3 != null)
                         {
-                            result = true;
+                            result = hit = true;
                             bullets.RemoveAt(index);
                             break;
                         }
                         i++;
                     }
                     // A bullet that met a building and not the player is removed.
-                    if (!result && num.GetValueOrDefault() < 3.40282347E+38f && num != null)
+                    if (!hit && num.GetValueOrDefault() < 3.40282347E+38f && num != null)
                     {
                         bullets.RemoveAt(index);
                     }

@@ -181,9 +181,12 @@ namespace PelteLio
             if (networkSession != null)
             {
                 UpdateNetworkSession(gameTime, gameCamera, dynamicResourceManager, currentMap, audioManager);
+                // Each frame takes off the whole milliseconds the game clock passed, so the
+                // fractions of a frame are not lost.
                 if (totalGameTime > -1)
                 {
-                    totalGameTime -= gameTime.ElapsedGameTime.Milliseconds;
+                    totalGameTime -= (int)gameTime.TotalGameTime.TotalMilliseconds -
+                                     (int)(gameTime.TotalGameTime - gameTime.ElapsedGameTime).TotalMilliseconds;
                 }
 
                 // Update the listener to match the camera

@@ -101,7 +101,7 @@ namespace PelteLio
             Rectangle backgroundRectangle = new Rectangle(viewport.X + 200,
                                                           top,
                                                           (int)(viewport.Width - 400),
-                                                          bottom);
+                                                          bottom - top);
 
             // Fade the popup alpha during transitions.
             Color color = Color.White * TransitionAlpha;

@@ -240,10 +240,12 @@ namespace PelteLio
                 audioManager.Update(gameTime);
 
                 // The clock runs until it drops to -1 or below, then stops. It can end slightly
-                // negative because whole frames are subtracted.
+                // negative because whole frames are subtracted. Each frame takes off the whole
+                // milliseconds the game clock passed, so the fractions of a frame are not lost.
                 if (totalGameTime > -1) 
                 {  
-                    totalGameTime -= gameTime.ElapsedGameTime.Milliseconds;
+                    totalGameTime -= (int)gameTime.TotalGameTime.TotalMilliseconds -
+                                     (int)(gameTime.TotalGameTime - gameTime.ElapsedGameTime).TotalMilliseconds;
                 }
 
                 if (Program.gameMode == 0) 
