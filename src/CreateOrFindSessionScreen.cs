@@ -142,18 +142,6 @@ namespace PelteLio
                     messageDisplay.ShowMessage(Resources.MessageGamerLeft, e.Gamer.Gamertag);
             };
 
-            networkSession.GameEnded += (sender, e) =>
-            {
-                foreach (GameScreen screen in screenManager.GetScreens())
-                {
-                    if (screen is NetworkGameScreen && !screen.IsExiting)
-                    {
-                        LoadingScreen.Load(screenManager, true, null, new BackgroundScreen(), new LobbyScreen(networkSession));
-                        break;
-                    }
-                }
-            };
-
             // Only the others see the session end; the lobby or the match screen then sees the
             // Ended state and takes the player to the main menu.
             string hostGamertag = networkSession.Host.Gamertag;

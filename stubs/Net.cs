@@ -29,7 +29,6 @@ namespace Microsoft.Xna.Framework.Net
 
     public class GamerJoinedEventArgs : EventArgs { public NetworkGamer Gamer { get; internal set; } }
     public class GamerLeftEventArgs : EventArgs { public NetworkGamer Gamer { get; internal set; } }
-    public class GameEndedEventArgs : EventArgs { }
     public class NetworkSessionEndedEventArgs : EventArgs { public NetworkSessionEndReason EndReason { get; internal set; } }
 
     public class GamerCollection<T> : ReadOnlyCollection<T> where T : NetworkGamer

@@ -60,7 +60,6 @@ namespace Microsoft.Xna.Framework.Net
 
         public event EventHandler<GamerJoinedEventArgs> GamerJoined;
         public event EventHandler<GamerLeftEventArgs> GamerLeft;
-        public event EventHandler<GameEndedEventArgs> GameEnded;
         public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
 
         #endregion
@@ -481,7 +480,6 @@ namespace Microsoft.Xna.Framework.Net
             SessionState = NetworkSessionState.Lobby;
             foreach (NetworkGamer gamer in AllGamers)
                 gamer.isReady = false;
-            pendingEvents.Add(() => GameEnded?.Invoke(this, new GameEndedEventArgs()));
         }
 
         internal void SetReady(NetworkGamer gamer, bool isReady)
