@@ -131,30 +131,24 @@ namespace PelteLio
                 for (int index = bullets.Count - 1; index >= 0; index--)
                 {
                     bool hit = false;
-                    Vector3 value = bullets[index].bulletPosition;
-                    Vector3 value2 = bullets[index].bulletDirection;
-                    value2.Normalize();
-                    float? num = new float?(3.40282347E+38f);
-                    num = currentMap.CollisionWithBuildings(new Ray(value, value2));
-                    BoundingSphere[] array = player.soldier.boundingSpheres;
-                    int i = 0;
-                    while (i < array.Length)
+                    Vector3 position = bullets[index].bulletPosition;
+                    Vector3 direction = bullets[index].bulletDirection;
+                    direction.Normalize();
+                    float? buildingDistance = currentMap.CollisionWithBuildings(new Ray(position, direction));
+                    foreach (BoundingSphere boundingSphere in player.soldier.boundingSpheres)
                     {
-                        BoundingSphere boundingSphere = array[i];
-                        float? num2 = boundingSphere.Intersects(new Ray(value, value2));
-                        float? num3 = num;
+                        float? sphereDistance = boundingSphere.Intersects(new Ray(position, direction));
                         // A hit counts only when both distances exist and the sphere is nearer
                         // than the building.
-                        if (num2.GetValueOrDefault() < num3.GetValueOrDefault() && num2 != null && num3 != null)
+                        if (sphereDistance < buildingDistance)
                         {
                             result = hit = true;
                             bullets.RemoveAt(index);
                             break;
                         }
-                        i++;
                     }
                     // A bullet that met a building and not the player is removed.
-                    if (!hit && num.GetValueOrDefault() < 3.40282347E+38f && num != null)
+                    if (!hit && buildingDistance < float.MaxValue)
                     {
                         bullets.RemoveAt(index);
                     }
