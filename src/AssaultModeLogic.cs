@@ -19,8 +19,7 @@ namespace PelteLio
 
         public override Vector3 GetStartPosition(PlayerProfile playerProfile)
         {
-            Vector3 startPosition = playerProfile.getAssaultStartPosition();
-            return startPosition;
+            return playerProfile.getAssaultStartPosition();
         }
 
 
@@ -112,18 +111,16 @@ namespace PelteLio
         {
             // 100 marks that no barrel was collected; any other value from the collision check is
             // sent to the clients.
-            byte collectedBarrels = 100;
+            byte collectedBarrelIndex = currentMap.CollisionCheckItemOnServer(player, audioManager);
 
-            collectedBarrels = currentMap.CollisionCheckItemOnServer(player, audioManager);
-
-            if (collectedBarrels != 100)
+            if (collectedBarrelIndex != 100)
             {
                 // Create a packet and transmit to all clients
                 byte packetType = (byte)PacketType.Barrels;
 
 
                 packetWriter.Write(packetType);
-                packetWriter.Write(collectedBarrels);
+                packetWriter.Write(collectedBarrelIndex);
 
                 // Only the host sends the packet, and it is sent reliably so every client keeps
                 // the same barrel count.

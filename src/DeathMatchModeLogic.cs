@@ -29,10 +29,7 @@ namespace PelteLio
         
         public override Vector3 GetStartPosition(PlayerProfile playerProfile)
         {
-            //init
-            Vector3 startPosition = playerProfile.getDeathMatchStartPosition();
-
-            return startPosition;
+            return playerProfile.getDeathMatchStartPosition();
         }
         public override void CheckIfGameHasEnded(GameTime gameTime, IMap currentMap)
         {

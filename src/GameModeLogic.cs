@@ -238,7 +238,7 @@ namespace PelteLio
         private void SendPositionDataFromClient(LocalNetworkGamer gamer, Camera gameCamera, DynamicResourcesManager dynamicResourceManager)
         {
             NetworkPlayerProfile localProfile = gamer.Tag as NetworkPlayerProfile;
-            byte messageType = (byte)0;
+            byte messageType = 0;
 
             localProfile.soldierPosition = gameCamera.playerModel.position;
             localProfile.rotation = gameCamera.playerModel.rotationQuaternion;
@@ -334,7 +334,7 @@ namespace PelteLio
 
         private void UpdateServerPositions(NetworkPlayerProfile player)
         {
-            byte messageType = (byte)0;
+            byte messageType = 0;
 
             packetWriter.Write(messageType);
             packetWriter.Write(player.playerId);
@@ -350,7 +350,7 @@ namespace PelteLio
 
         private void SendDeathDataFromServer(NetworkPlayerProfile player)
         {
-            byte messageType = (byte)1;
+            byte messageType = 1;
 
             packetWriter.Write(messageType);
             packetWriter.Write(player.playerId);
@@ -363,7 +363,7 @@ namespace PelteLio
 
         private void SendWoundedDataFromServer(NetworkPlayerProfile player)
         {
-            byte messageType = (byte)2;
+            byte messageType = 2;
 
             packetWriter.Write(messageType);
             packetWriter.Write(player.playerId);
@@ -597,8 +597,8 @@ namespace PelteLio
                 // Draw mini-map
                 spriteBatch.Draw(currentMap.minimap, new Rectangle(titleSafeX + 10, titleSafeYmax - 139, 129, 129), null, Color.White, 0, new Vector2(0, 0), SpriteEffects.None, 0);
 
-                int xMiniMap = (int)((float)gameCamera.cameraPosition.X / 100.0f);
-                int zMiniMap = (int)((float)gameCamera.cameraPosition.Z / 100.0f);
+                int xMiniMap = (int)(gameCamera.cameraPosition.X / 100.0f);
+                int zMiniMap = (int)(gameCamera.cameraPosition.Z / 100.0f);
 
                 double time = gameTime.TotalGameTime.TotalSeconds;
                 float pulsate = (float)Math.Sin(time * 6.0) + 1.0f;

@@ -427,17 +427,13 @@ namespace PelteLio
 					//go through all other boxes and see if there is an intersection
 					for(int w=1; w<build.boundingBoxesList.Count; w++)
 					{
-						float? dist2 = build.boundingBoxesList[w].boundingBox.Intersects(ray);
-						if (dist2 != null)
+						float? dist = build.boundingBoxesList[w].boundingBox.Intersects(ray);
+						if (dist != null)
 						{
-							float? dist = build.boundingBoxesList[w].boundingBox.Intersects(ray);
-							if (dist != null)
-							{
-								// The smallest distance across all inner boxes of all buildings is
-								// kept, giving the nearest hit.
-								if (dist < returnDistance)
-									returnDistance = dist;
-							}
+							// The smallest distance across all inner boxes of all buildings is
+							// kept, giving the nearest hit.
+							if (dist < returnDistance)
+								returnDistance = dist;
 						}
 					}
 				}

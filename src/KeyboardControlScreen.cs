@@ -100,7 +100,7 @@ namespace PelteLio
             // The background includes a border somewhat larger than the text itself.
             Rectangle backgroundRectangle = new Rectangle(viewport.X + 200,
                                                           top,
-                                                          (int)(viewport.Width - 400),
+                                                          viewport.Width - 400,
                                                           bottom - top);
 
             // Fade the popup alpha during transitions.

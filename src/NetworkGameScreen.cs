@@ -138,7 +138,7 @@ namespace PelteLio
             int remainingTimeToSleep = totalLoadTime - (int)loadTimer.ElapsedMilliseconds;
             if (remainingTimeToSleep > 0) Thread.Sleep(remainingTimeToSleep);
 
-            audioManager.Play3DSound("summer", true, (GameModeLogic)gameModeLogic);
+            audioManager.Play3DSound("summer", true, gameModeLogic);
             // Tells the game that a long operation just ran, so the load and sleep are not treated
             // as one huge frame to catch up on.
             ScreenManager.Game.ResetElapsedTime();
@@ -173,7 +173,7 @@ namespace PelteLio
             {
                 currentMap.Update(gameTime);
                 dynamicResourceManager.Update(gameTime, currentMap);
-                gameModeLogic.UpdateGameMode(gameTime, gameCamera, dynamicResourceManager, (IMap)currentMap, audioManager);
+                gameModeLogic.UpdateGameMode(gameTime, gameCamera, dynamicResourceManager, currentMap, audioManager);
                 audioManager.Update(gameTime);
                 ////////////////////////////////
                 // SpawnScreen things
@@ -188,9 +188,8 @@ namespace PelteLio
                             // Any exception from the lookup falls back to the name "Unknown".
                             mySpawnScreen.killedByName = networkSession.FindGamerById(gameCamera.killedByGamerId).Gamertag;
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
-                            string temp = e.Message;
                             mySpawnScreen.killedByName = "Unknown";
                         }
 
@@ -208,7 +207,7 @@ namespace PelteLio
                 {
                     if (!gameCamera.isDead)
                     {
-                        ((GameModeLogic)gameModeLogic).GetBackToGame(mySpawnScreen);
+                        gameModeLogic.GetBackToGame(mySpawnScreen);
                         this.ScreenManager.RemoveScreen(mySpawnScreen);
                         showSpawnScreen = false;
                     }

@@ -45,8 +45,7 @@ namespace PelteLio
                 soldier.UpdateSimpleSoldier(gameTime, soldierPosition, rotation, clipNumber);
 
                 // forward
-                Vector3 forwardVector = Vector3.Zero + Vector3.Transform(new Vector3(0, 0, 10), rotation);
-                Vector3 forward = forwardVector - Vector3.Zero;
+                Vector3 forward = Vector3.Transform(new Vector3(0, 0, 10), rotation);
                 forward.Normalize();
 
                 direction = forward * -1;

@@ -51,10 +51,9 @@ namespace PelteLio
             // not an absolute heading.
             rotationMatrix *= Matrix.CreateRotationY(turnAmount);
 
-                Vector3 direction = cameraDirection;
-                // The model sits one direction vector away from the camera; for a unit direction
-                // that is 1 unit in front.
-                position = cameraPosition + direction;
+            // The model sits one direction vector away from the camera; for a unit direction
+            // that is 1 unit in front.
+            position = cameraPosition + cameraDirection;
 
             // Rebuilt every call because the matrix was just rotated.
             rotationQuaternion = Quaternion.CreateFromRotationMatrix(rotationMatrix); // Create model quaternion for animation

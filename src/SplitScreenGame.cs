@@ -641,7 +641,7 @@ namespace PelteLio
                             // domain. acos gives only 0 to π, so the sign comes from the
                             // cross-product check below. Facing (0,0,-1) gives 0.
                             angle = MathHelper.Clamp(angle, -1, 1);
-                            float angleAsRadian = (float)Math.Acos((float)angle);
+                            float angleAsRadian = (float)Math.Acos(angle);
                             if (check < 0)
                                 angleAsRadian *= -1;
 

@@ -20,7 +20,7 @@ namespace PelteLio
         /// </summary>
         public Weapon(ContentManager content)
         {
-           weapon=content.Load<Model>("Models/SoldierResources/weapon"); ;
+           weapon=content.Load<Model>("Models/SoldierResources/weapon");
         }
 
         /// <summary>
