@@ -28,13 +28,13 @@ namespace PelteLio
         public Fortrest(ContentManager content, GraphicsDevice graphicsDevice) : 
             base(content, graphicsDevice, Vector3.Zero)
         {
-            // Must match the five barrel slots filled in the solo block of LoadContent.
+            // Must match the five barrel slots filled in the Assault block of LoadContent.
             numberOfBarrels = 5; // Set number of barrels used this game
             buildings = new List<Building>(100); // Create buildings list
             // Counts the buildings added in LoadContent: one fortress and two cross walls, 1 + 2 =
             // 3.
             numberOfBuildings = 3;
-            // Outside solo play these slots stay null.
+            // Outside Assault these slots stay null.
             items = new Item[numberOfBarrels]; // Create items list
             // Create vegetation list: grass, small grass, trees
             grass = new List<Vegetation>(400);
@@ -116,8 +116,8 @@ namespace PelteLio
             // Add gras and trees
             AddVegetation();
 
-            // Set the position of the items only for solo game
-            if (Program.gameMode == GameMode.SOLO)
+            // Set the position of the items only for an Assault game
+            if (Program.gameMode == GameMode.ASSAULT)
             {
                 // Four barrels form a 100 by 100 square near the fortress at (-400, 3800), and the
                 // fifth sits 250 units higher at the fortress centre.
@@ -164,8 +164,8 @@ namespace PelteLio
             // Draw skybox
             sky.Draw(view, projection);
 
-            // Items are only created in solo play.
-            if (Program.gameMode == GameMode.SOLO)
+            // Items are only created in Assault.
+            if (Program.gameMode == GameMode.ASSAULT)
                 DrawItems(view, projection);
         }
 

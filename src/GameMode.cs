@@ -6,6 +6,6 @@ namespace PelteLio
     public static class GameMode
     {
         /// <summary>Assault: the mode played for barrels.</summary>
-        public const byte SOLO = 0;
+        public const byte ASSAULT = 0;
     }
 }

@@ -112,8 +112,8 @@ namespace PelteLio
             // Add gras and trees
             AddVegetation();
 
-            // Set the position of the items only for solo game
-            if (Program.gameMode == GameMode.SOLO)
+            // Set the position of the items only for an Assault game
+            if (Program.gameMode == GameMode.ASSAULT)
             {
                 // Each barrel stands on the floor of one building, in the building's order.
                 for (int i = 0; i < numberOfBarrels; i++)
@@ -156,8 +156,8 @@ namespace PelteLio
             // Draw skybox
             sky.Draw(view, projection);
 
-            // Items only exist in solo play.
-            if (Program.gameMode == GameMode.SOLO)
+            // Items only exist in Assault.
+            if (Program.gameMode == GameMode.ASSAULT)
                 DrawItems(view, projection);
         }
 

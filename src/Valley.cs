@@ -30,14 +30,14 @@ namespace PelteLio
         public Valley(ContentManager content, GraphicsDevice graphicsDevice)
             : base(content, graphicsDevice, Vector3.Zero)
         {
-            // Must match the number of barrels placed in the solo block of LoadContent, since
+            // Must match the number of barrels placed in the Assault block of LoadContent, since
             // items is sized from it and each slot is filled by index.
             numberOfBarrels = 5; // Set number of barrels used this game
             buildings = new List<Building>(100); // Create buildings list
             // Passed to the draw calls along with the type name; it counts all buildings in the
             // list, houses plus cross walls, here 5 + 6 = 11.
             numberOfBuildings = 11;
-            // Outside solo play the slots stay null, so anything reading items has to go through
+            // Outside Assault the slots stay null, so anything reading items has to go through
             // the same game mode check as Draw.
             items = new Item[numberOfBarrels]; // Create items list
             // Create vegetation list: grass, small grass, trees
@@ -136,8 +136,8 @@ namespace PelteLio
             // Add gras and trees
             AddVegetation();
 
-            // Set the position of the items only for solo game
-            if (Program.gameMode == GameMode.SOLO)
+            // Set the position of the items only for an Assault game
+            if (Program.gameMode == GameMode.ASSAULT)
             {
                 // Each barrel sits 150 units along X from a house at the same height, with a 20
                 // unit Z offset, so moving a house means moving its barrel too.
@@ -186,8 +186,8 @@ namespace PelteLio
             sky.Draw(view, projection);
 
 
-            // Items only exist in solo play, so drawing them in other modes would hit null slots.
-            if (Program.gameMode == GameMode.SOLO)
+            // Items only exist in Assault, so drawing them in other modes would hit null slots.
+            if (Program.gameMode == GameMode.ASSAULT)
                 DrawItems(view, projection);
         }
 

@@ -23,7 +23,7 @@ namespace PelteLio.Tests
 
         private static Hills LoadHills(Game1 game)
         {
-            Program.gameMode = GameMode.SOLO;
+            Program.gameMode = GameMode.ASSAULT;
             return new Hills(game.Content, game.GraphicsDevice);
         }
 
