@@ -66,32 +66,32 @@ namespace PelteLio
             // The method is static, so no world transform is applied here.
             List<Primitives3D.CubePrimitive> cubeList = new List<Primitives3D.CubePrimitive>(11);
 
-            float height = 1f;
+            float texCoordScale = 1f;
 
             //cube 1
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-200, -60, -100), new Vector3(200, 0, 100), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-200, -60, -100), new Vector3(200, 0, 100), texCoordScale));
             //cube 2
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-220, 110, -120), new Vector3(220, 140, 120), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-220, 110, -120), new Vector3(220, 140, 120), texCoordScale));
             //cube 3
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-210, -20, 90), new Vector3(-140, 110, 110), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-210, -20, 90), new Vector3(-140, 110, 110), texCoordScale));
             //cube 4
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-50, -20, 90), new Vector3(210, 110, 110), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-50, -20, 90), new Vector3(210, 110, 110), texCoordScale));
             //cube 5
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(190, -20, -90), new Vector3(210, 110, 90), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(190, -20, -90), new Vector3(210, 110, 90), texCoordScale));
             //cube 6
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-210, -20, -90), new Vector3(-190, 110, 90), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-210, -20, -90), new Vector3(-190, 110, 90), texCoordScale));
             //cube 7
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-210, -20, -110), new Vector3(-150, 110, -90), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-210, -20, -110), new Vector3(-150, 110, -90), texCoordScale));
 
             //cube 8
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-150, -20, -110), new Vector3(150, 40, -90), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-150, -20, -110), new Vector3(150, 40, -90), texCoordScale));
             //cube 9
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-20, 40, -110), new Vector3(20, 80, -90), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-20, 40, -110), new Vector3(20, 80, -90), texCoordScale));
             //cube 10
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-150, 80, -110), new Vector3(150, 110, -90), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-150, 80, -110), new Vector3(150, 110, -90), texCoordScale));
            
             //cube 11
-            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(150, -20, -110), new Vector3(210, 110, -90), height));
+            cubeList.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(150, -20, -110), new Vector3(210, 110, -90), texCoordScale));
 
 
 

@@ -166,33 +166,33 @@ namespace PelteLio
                 }
             }
 
-            float tmpX;
-            float tmpY;
+            float turnLeftRight;
+            float turnUpDown;
 
             if (!Program.invertedAxisX[(int)playerIndex])
-                tmpX = -turnLeftRightXBOX * gamePadState.ThumbSticks.Right.X;
+                turnLeftRight = -turnLeftRightXBOX * gamePadState.ThumbSticks.Right.X;
             else
-                tmpX = turnLeftRightXBOX * gamePadState.ThumbSticks.Right.X;
+                turnLeftRight = turnLeftRightXBOX * gamePadState.ThumbSticks.Right.X;
 
             if (!Program.invertedAxisY[(int)playerIndex])
-                tmpY = -turnUpDownXBOX * gamePadState.ThumbSticks.Right.Y;
+                turnUpDown = -turnUpDownXBOX * gamePadState.ThumbSticks.Right.Y;
             else
-                tmpY = turnUpDownXBOX * gamePadState.ThumbSticks.Right.Y;
+                turnUpDown = turnUpDownXBOX * gamePadState.ThumbSticks.Right.Y;
 
             // The mouse turns like the right stick, turnLeftRightPC and turnUpDownPC per pixel moved.
             MouseState mouseState = Mouse.GetState();
-            tmpX += (Program.invertedAxisX[(int)playerIndex] ? 1 : -1) * turnLeftRightPC * (mouseState.X - prevMouseState.X);
-            tmpY += (Program.invertedAxisY[(int)playerIndex] ? -1 : 1) * turnUpDownPC * (mouseState.Y - prevMouseState.Y);
+            turnLeftRight += (Program.invertedAxisX[(int)playerIndex] ? 1 : -1) * turnLeftRightPC * (mouseState.X - prevMouseState.X);
+            turnUpDown += (Program.invertedAxisY[(int)playerIndex] ? -1 : 1) * turnUpDownPC * (mouseState.Y - prevMouseState.Y);
             prevMouseState = mouseState;
 
             // Yaw turns the direction vector itself around the up axis, while pitch is kept apart
             // in cameraLookUpDown and only added to the look-at target.
-            cameraDirection = Vector3.Transform(cameraDirection, Matrix.CreateFromAxisAngle(cameraUp, tmpX));
+            cameraDirection = Vector3.Transform(cameraDirection, Matrix.CreateFromAxisAngle(cameraUp, turnLeftRight));
 
             // Pitch is clamped to about plus or minus 40 degrees; an overshoot is snapped back on
             // the next frame rather than blocked in the same one.
             if (cameraLookUpDown.Y <= MathHelper.ToRadians(40) && cameraLookUpDown.Y >= MathHelper.ToRadians(-40))
-                cameraLookUpDown -= new Vector3(0, tmpY, 0);
+                cameraLookUpDown -= new Vector3(0, turnUpDown, 0);
             else if (cameraLookUpDown.Y > MathHelper.ToRadians(40))
                 cameraLookUpDown = new Vector3(0, MathHelper.ToRadians(40), 0);
             else if (cameraLookUpDown.Y < MathHelper.ToRadians(-40))
@@ -305,7 +305,7 @@ namespace PelteLio
             cameraPosition += new Vector3(0, jumpHeight, 0);
 
             // The soldier model gets the foot position, so the eye offset is removed again.
-            playerModel.UpdateSoldierPositionRotation(cameraPosition - heightOverGround, tmpX, new Vector3(0, 0, 0));
+            playerModel.UpdateSoldierPositionRotation(cameraPosition - heightOverGround, turnLeftRight, new Vector3(0, 0, 0));
 
 
             CreateLookAt();

@@ -42,17 +42,17 @@ namespace PelteLio
         }
 
         /// <summary>
-        /// Static and built in local coordinates with alpha 0.6; the cubes match the two wall boxes
-        /// but carry no placement of their own.
+        /// Static and built in local coordinates with texture scale 0.6; the cubes match the two
+        /// wall boxes but carry no placement of their own.
         /// </summary>
         public static List<CubePrimitive> CreateCubes(GraphicsDevice graphicsDevice)
         {
             List<CubePrimitive> universalCubesList = new List<CubePrimitive>(2);
-            float alpha = 0.6f;
+            float texCoordScale = 0.6f;
             /**Creating visual cubes**/
-            universalCubesList.Add(new CubePrimitive(graphicsDevice, new Vector3(-150.0f, 0, -10.0f), new Vector3(150.0f, 140.0f, 10.0f), alpha));
+            universalCubesList.Add(new CubePrimitive(graphicsDevice, new Vector3(-150.0f, 0, -10.0f), new Vector3(150.0f, 140.0f, 10.0f), texCoordScale));
 
-            universalCubesList.Add(new CubePrimitive(graphicsDevice, new Vector3(-10.0f, 0, -150.0f), new Vector3(10.0f, 140.0f, 150.0f), alpha));
+            universalCubesList.Add(new CubePrimitive(graphicsDevice, new Vector3(-10.0f, 0, -150.0f), new Vector3(10.0f, 140.0f, 150.0f), texCoordScale));
 
             return universalCubesList;
         }

@@ -157,96 +157,96 @@ namespace PelteLio {
         public static List<CubePrimitive> CreateCubes(GraphicsDevice graphicsDevice) {
             // Capacity 43 is the 44 collision boxes minus the outer shell.
             List<CubePrimitive> cubePrimitives = new List<CubePrimitive>(43);
-            float thickness = 1;    // Thickness of the geometry lines
+            float texCoordScale = 1;
             // Ground floor, as on line 126.
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-800, 0, -800), new Vector3(800, 50, 800), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-800, 0, -800), new Vector3(800, 50, 800), texCoordScale));
 
             // Stair steps from the bottom up, followed by the upper floor.
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(400, 50, 640), new Vector3(790, 75, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(400, 50, 640), new Vector3(790, 75, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(450, 75, 640), new Vector3(790, 100, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(450, 75, 640), new Vector3(790, 100, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(500, 100, 640), new Vector3(790, 125, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(500, 100, 640), new Vector3(790, 125, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(550, 125, 640), new Vector3(790, 150, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(550, 125, 640), new Vector3(790, 150, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(600, 150, 640), new Vector3(790, 175, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(600, 150, 640), new Vector3(790, 175, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(650, 175, 640), new Vector3(790, 200, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(650, 175, 640), new Vector3(790, 200, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(700, 200, 640), new Vector3(790, 225, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(700, 200, 640), new Vector3(790, 225, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-800, 225, -800), new Vector3(800, 250, 640), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-800, 225, -800), new Vector3(800, 250, 640), texCoordScale));
 
             // Inner walls, then outer walls, matching lines 32 to 50.
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(200, 50, -500), new Vector3(220, 225, 500), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(200, 50, -500), new Vector3(220, 225, 500), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-600, 50, -10), new Vector3(600, 225, 10), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-600, 50, -10), new Vector3(600, 225, 10), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(100, 20, -810), new Vector3(810, 290, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(100, 20, -810), new Vector3(810, 290, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-100, 200, -810), new Vector3(100, 290, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-100, 200, -810), new Vector3(100, 290, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 20, -810), new Vector3(-100, 290, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 20, -810), new Vector3(-100, 290, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 20, -790), new Vector3(810, 290, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 20, -790), new Vector3(810, 290, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 20, -790), new Vector3(-790, 290, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 20, -790), new Vector3(-790, 290, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 20, 790), new Vector3(-600, 290, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 20, 790), new Vector3(-600, 290, 810), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-600, 200, 790), new Vector3(-500, 290, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-600, 200, 790), new Vector3(-500, 290, 810), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-500, 20, 790), new Vector3(810, 290, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-500, 20, 790), new Vector3(810, 290, 810), texCoordScale));
 
             // Battlement blocks in the same order as lines 52 to 101.
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(710, 290, -810), new Vector3(810, 340, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(710, 290, -810), new Vector3(810, 340, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(410, 290, -810), new Vector3(510, 340, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(410, 290, -810), new Vector3(510, 340, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(110, 290, -810), new Vector3(210, 340, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(110, 290, -810), new Vector3(210, 340, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-210, 290, -810), new Vector3(-110, 340, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-210, 290, -810), new Vector3(-110, 340, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-510, 290, -810), new Vector3(-410, 340, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-510, 290, -810), new Vector3(-410, 340, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -810), new Vector3(-710, 340, -790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -810), new Vector3(-710, 340, -790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, -790), new Vector3(810, 340, -710), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, -790), new Vector3(810, 340, -710), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, -510), new Vector3(810, 340, -410), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, -510), new Vector3(810, 340, -410), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, -210), new Vector3(810, 340, -110), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, -210), new Vector3(810, 340, -110), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, 110), new Vector3(810, 340, 210), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, 110), new Vector3(810, 340, 210), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, 410), new Vector3(810, 340, 510), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, 410), new Vector3(810, 340, 510), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, 710), new Vector3(810, 340, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(790, 290, 710), new Vector3(810, 340, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -790), new Vector3(-790, 340, -710), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -790), new Vector3(-790, 340, -710), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -510), new Vector3(-790, 340, -410), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -510), new Vector3(-790, 340, -410), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -210), new Vector3(-790, 340, -110), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, -210), new Vector3(-790, 340, -110), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 110), new Vector3(-790, 340, 210), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 110), new Vector3(-790, 340, 210), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 410), new Vector3(-790, 340, 510), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 410), new Vector3(-790, 340, 510), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 710), new Vector3(-790, 340, 790), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 710), new Vector3(-790, 340, 790), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(710, 290, 790), new Vector3(810, 340, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(710, 290, 790), new Vector3(810, 340, 810), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(410, 290, 790), new Vector3(510, 340, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(410, 290, 790), new Vector3(510, 340, 810), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(110, 290, 790), new Vector3(210, 340, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(110, 290, 790), new Vector3(210, 340, 810), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-210, 290, 790), new Vector3(-110, 340, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-210, 290, 790), new Vector3(-110, 340, 810), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-510, 290, 790), new Vector3(-410, 340, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-510, 290, 790), new Vector3(-410, 340, 810), texCoordScale));
 
-            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 790), new Vector3(-710, 340, 810), thickness));
+            cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-810, 290, 790), new Vector3(-710, 340, 810), texCoordScale));
 
             return cubePrimitives;
         }

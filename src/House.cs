@@ -55,28 +55,28 @@ namespace PelteLio
         }
 
         /// <summary>
-        /// Debug cubes in untransformed model space that show the house boxes; the last argument
-        /// appears to be a thickness or opacity value.
+        /// Cubes in untransformed model space that draw the house over its boxes; the last argument
+        /// scales the texture coordinates.
         /// </summary>
         public static List<Primitives3D.CubePrimitive> CreateCubes(GraphicsDevice graphicsDevice)
         {
             List<Primitives3D.CubePrimitive> cubePrimitives = new List<Primitives3D.CubePrimitive>(9);
 
-            float tunnPlatta = 0.2f;
+            float wallTexCoordScale = 0.2f;
 
             cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-512, -32 - 30, -256), new Vector3(256, 0, 256), 1));
 
             cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-576, 256, -320), new Vector3(320, 320 + 20, 320), 0.5f));
 
-            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-544, -32, -256), new Vector3(-512, 256, 256), tunnPlatta));
-            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-512, -32, -288), new Vector3(256, 256, -256), tunnPlatta));
+            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-544, -32, -256), new Vector3(-512, 256, 256), wallTexCoordScale));
+            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-512, -32, -288), new Vector3(256, 256, -256), wallTexCoordScale));
 
-            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(0, -32, 224), new Vector3(256, 256, 288), tunnPlatta));
-            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-512, -32, 224), new Vector3(-160, 256, 288), tunnPlatta));
-            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-256, 0, -95), new Vector3(-224, 256, 260), tunnPlatta));
+            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(0, -32, 224), new Vector3(256, 256, 288), wallTexCoordScale));
+            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-512, -32, 224), new Vector3(-160, 256, 288), wallTexCoordScale));
+            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(-256, 0, -95), new Vector3(-224, 256, 260), wallTexCoordScale));
 
-            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(256, -32, 224), new Vector3(288, 256, 256), tunnPlatta));
-            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(256, -32, -256), new Vector3(288, 256, 64), tunnPlatta));
+            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(256, -32, 224), new Vector3(288, 256, 256), wallTexCoordScale));
+            cubePrimitives.Add(new Primitives3D.CubePrimitive(graphicsDevice, new Vector3(256, -32, -256), new Vector3(288, 256, 64), wallTexCoordScale));
 
             return cubePrimitives;
         }

@@ -162,8 +162,8 @@ namespace PelteLio
                 Vector3[] boxCorners = box.GetCorners();
                 foreach (Vector3 corner in boxCorners)
                 {
-                    Vector3 e1 = viewPort.Project(corner, projection, view, Matrix.Identity);
-                    float distance = Vector3.Distance(e1, soldierBottomScreenPosition);
+                    Vector3 projectedCorner = viewPort.Project(corner, projection, view, Matrix.Identity);
+                    float distance = Vector3.Distance(projectedCorner, soldierBottomScreenPosition);
                     if (distance > max)
                         max = distance;
                 }

@@ -169,25 +169,25 @@ namespace PelteLio
                     gamer.Tag = new LocalPlayerProfile(content, gamer.Id, gamer.Gamertag, isAttacking, ScreenManager.GraphicsDevice, defaultCamera, originalViewport);
                     LocalPlayerProfile gamerProfile = gamer.Tag as LocalPlayerProfile;
 
-                    Vector3 tempPos = new Vector3(0, 0, 0);
+                    Vector3 startPosition = new Vector3(0, 0, 0);
                     // Mode 0 is the barrel attack/defend round and mode 1 is the kill-limit match.
                     // For any other mode the start position stays at the origin.
                     if (Program.gameMode == 0)
-                        tempPos = gamerProfile.getAssaultStartPosition();
+                        startPosition = gamerProfile.getAssaultStartPosition();
                     else if (Program.gameMode == 1)
-                        tempPos = gamerProfile.getDeathMatchStartPosition();
+                        startPosition = gamerProfile.getDeathMatchStartPosition();
 
                     // Attackers face +Z and their model is turned 180 degrees to match. Defenders
                     // face -Z with an unrotated model. The respawn code in Update repeats this
                     // same setup.
                     if (gamerProfile.isAttacking)
                     {
-                        gamerProfile.playerCamera = new Camera(content, tempPos, new Vector3(0, 0, 1), new Vector3(0, 1, 0), ScreenManager.GraphicsDevice);
+                        gamerProfile.playerCamera = new Camera(content, startPosition, new Vector3(0, 0, 1), new Vector3(0, 1, 0), ScreenManager.GraphicsDevice);
                         gamerProfile.playerCamera.playerModel.rotationMatrix = Matrix.CreateRotationY(MathHelper.ToRadians(180));
                     }
                     else
                     {
-                        gamerProfile.playerCamera = new Camera(content, tempPos, new Vector3(0, 0, -1), new Vector3(0, 1, 0), ScreenManager.GraphicsDevice);
+                        gamerProfile.playerCamera = new Camera(content, startPosition, new Vector3(0, 0, -1), new Vector3(0, 1, 0), ScreenManager.GraphicsDevice);
                     }
 
                     gamerProfile.playerShots = new DynamicResourcesManager(content, ScreenManager.GraphicsDevice, networkSession);
@@ -403,21 +403,21 @@ namespace PelteLio
             // Shots that are already in flight keep moving even while their owner is dead.
             gamerProfile.playerShots.Update(storedGameTime, currentMap);
 
-            foreach (LocalNetworkGamer tgamer in networkSession.LocalGamers)
+            foreach (LocalNetworkGamer gamer2 in networkSession.LocalGamers)
             {
-                if (tgamer.IsReady)
+                if (gamer2.IsReady)
                 {
                     // A player's bullets are never tested against that player.
-                    if (!(gamer.Id == tgamer.Id))
+                    if (!(gamer.Id == gamer2.Id))
                     {
-                        LocalPlayerProfile gamer2Profile = tgamer.Tag as LocalPlayerProfile;
+                        LocalPlayerProfile gamer2Profile = gamer2.Tag as LocalPlayerProfile;
                         bool checkCollision = gamerProfile.playerShots.BulletCollisionOnClient(gamer, gamer2Profile, currentMap);
 
                         if (checkCollision)
                         {
                             // Each hit has an even chance of killing or only wounding the target.
-                            double tempValue = rndGenerator.NextDouble();
-                            if (tempValue < 0.5)
+                            double rndValue = rndGenerator.NextDouble();
+                            if (rndValue < 0.5)
                             {
                                 gamer2Profile.isDead = true;
                                 gamer2Profile.killedByGamerTag = gamer.Gamertag;
@@ -559,19 +559,19 @@ namespace PelteLio
 
                         #region Draw Dynamic Text - GAMERTAG, minimap, killcount
                         SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-                        Viewport viewportTemp = ScreenManager.GraphicsDevice.Viewport;
+                        Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
                         // All HUD strings are built every frame. Only the ones for the current
                         // mode are drawn.
                         string titleText = "Deathmatch";
                         string winningTag = maxKills.ToString() + "/" + totalNumberOfKills + " kills";
-                        string gamer2kills = "Kills: " + gamerProfile.numberOfKills.ToString();
+                        string playerKills = "Kills: " + gamerProfile.numberOfKills.ToString();
                         string factionText = "Attacking team";
 
                         if (!gamerProfile.isAttacking)
                             factionText = "Defending team";
 
-                        string gamer3kills = "Kills: " + gamerProfile.numberOfKills.ToString() + " (" + gamerProfile.collectedBarrels.ToString() + ")";
+                        string killsCounter = "Kills: " + gamerProfile.numberOfKills.ToString() + " (" + gamerProfile.collectedBarrels.ToString() + ")";
                         string barrelText = currentMap.numberOfBarrels + " barrels left";
                         float fontSize = 0.5f;
 
@@ -594,11 +594,11 @@ namespace PelteLio
                             spriteBatch.Begin();
 
                             // Draw the sprite.
-                            spriteBatch.Draw(crosshairTexture, new Vector2(viewportTemp.Width / 2 - crosshairTexture.Width / 2, viewportTemp.Height / 2 - crosshairTexture.Height / 2), Color.White);
+                            spriteBatch.Draw(crosshairTexture, new Vector2(viewport.Width / 2 - crosshairTexture.Width / 2, viewport.Height / 2 - crosshairTexture.Height / 2), Color.White);
 
                             if (gamerProfile.playerCamera.isZooming)
                             {
-                                spriteBatch.Draw(zoomCrosshair, new Vector2(viewportTemp.Width / 2 - zoomCrosshair.Width / 2, viewportTemp.Height / 2 - zoomCrosshair.Height / 2), Color.White);
+                                spriteBatch.Draw(zoomCrosshair, new Vector2(viewport.Width / 2 - zoomCrosshair.Width / 2, viewport.Height / 2 - zoomCrosshair.Height / 2), Color.White);
                             }
 
                             if (Program.gameMode == 0)
@@ -606,17 +606,17 @@ namespace PelteLio
                                 // Each line is right-aligned `margin` pixels in from the
                                 // viewport's right edge, at 20-pixel steps down from the top
                                 // margin.
-                                spriteBatch.DrawString(gameFont, factionText, new Vector2(viewportTemp.Width - gameFont.MeasureString(factionText).X * fontSize - margin, margin), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
-                                spriteBatch.DrawString(gameFont, gamer3kills, new Vector2(viewportTemp.Width - gameFont.MeasureString(gamer3kills).X * fontSize - margin, margin + 20), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
-                                spriteBatch.DrawString(gameFont, barrelText, new Vector2(viewportTemp.Width - gameFont.MeasureString(barrelText).X * fontSize - margin, margin + 40), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
+                                spriteBatch.DrawString(gameFont, factionText, new Vector2(viewport.Width - gameFont.MeasureString(factionText).X * fontSize - margin, margin), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
+                                spriteBatch.DrawString(gameFont, killsCounter, new Vector2(viewport.Width - gameFont.MeasureString(killsCounter).X * fontSize - margin, margin + 20), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
+                                spriteBatch.DrawString(gameFont, barrelText, new Vector2(viewport.Width - gameFont.MeasureString(barrelText).X * fontSize - margin, margin + 40), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
                             }
                             else if (Program.gameMode == 1)
                             {
-                                spriteBatch.DrawString(gameFont, titleText, new Vector2(viewportTemp.Width - gameFont.MeasureString(titleText).X * fontSize - margin, margin), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
-                                spriteBatch.DrawString(gameFont, gamer2kills, new Vector2(viewportTemp.Width - gameFont.MeasureString(gamer2kills).X * fontSize - margin, margin + 20), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
-                                spriteBatch.DrawString(gameFont, winningTag, new Vector2(viewportTemp.Width - gameFont.MeasureString(winningTag).X * fontSize - margin, margin + 40), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
+                                spriteBatch.DrawString(gameFont, titleText, new Vector2(viewport.Width - gameFont.MeasureString(titleText).X * fontSize - margin, margin), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
+                                spriteBatch.DrawString(gameFont, playerKills, new Vector2(viewport.Width - gameFont.MeasureString(playerKills).X * fontSize - margin, margin + 20), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
+                                spriteBatch.DrawString(gameFont, winningTag, new Vector2(viewport.Width - gameFont.MeasureString(winningTag).X * fontSize - margin, margin + 40), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
                             }
-                            spriteBatch.DrawString(gameFont, time, new Vector2(viewportTemp.Width - gameFont.MeasureString(time).X * fontSize - margin, margin + 60), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
+                            spriteBatch.DrawString(gameFont, time, new Vector2(viewport.Width - gameFont.MeasureString(time).X * fontSize - margin, margin + 60), textColor, 0.0f, Vector2.Zero, fontSize, SpriteEffects.None, 0.0f);
                             
                             // draw minimap
                             spriteBatch.Draw(currentMap.minimap, new Vector2(margin), null, new Color(70, 70, 70, 10), 0, new Vector2(0.0f, 0.0f), 0.6f, SpriteEffects.None, 0);
@@ -628,21 +628,21 @@ namespace PelteLio
                             // = 208.4.
                             int zPosMinimap = (int)(gamerProfile.playerCamera.cameraPosition.Z / 166.66666f);
                             double timer = gameTime.TotalGameTime.TotalSeconds;
-                            // chaos swings between 0 and 2 about once a second. The marker then
+                            // pulsate swings between 0 and 2 about once a second. The marker then
                             // pulses between 0.2 and 0.8 scale, and the alert icon between 0.05
                             // and 0.15.
-                            float chaos = (float)Math.Sin(timer * 6) + 1;
-                            float originalSizeRedPoint = .2f + chaos * .3f;
-                            float originalSizeAlertIcon = .05f + chaos * .05f;
-                            Vector3 vectorDetermine = Vector3.Cross(gamerProfile.playerCamera.cameraDirection, Vector3.Up);
+                            float pulsate = (float)Math.Sin(timer * 6) + 1;
+                            float originalSizeRedPoint = .2f + pulsate * .3f;
+                            float originalSizeAlertIcon = .05f + pulsate * .05f;
+                            Vector3 cross = Vector3.Cross(gamerProfile.playerCamera.cameraDirection, Vector3.Up);
                             float angle = Vector3.Dot(new Vector3(0, 0, -1), gamerProfile.playerCamera.cameraDirection);
-                            float check = Vector3.Dot(new Vector3(0, 0, -1), vectorDetermine);
+                            float rotationSine = Vector3.Dot(new Vector3(0, 0, -1), cross);
                             // Clamped so that rounding cannot push the dot product outside acos's
                             // domain. acos gives only 0 to π, so the sign comes from the
                             // cross-product check below. Facing (0,0,-1) gives 0.
                             angle = MathHelper.Clamp(angle, -1, 1);
                             float angleAsRadian = (float)Math.Acos(angle);
-                            if (check < 0)
+                            if (rotationSine < 0)
                                 angleAsRadian *= -1;
 
                             if (Program.gameMode == 0)
@@ -715,7 +715,7 @@ namespace PelteLio
                             // 2999 ms shows as "2".
                             string text2 = "Respawn in " + gamerProfile.spawnCountDown / 1000 + " seconds" ;
                             SpriteFont deadFont = ScreenManager.Font;
-                            Vector2 centerAllign = new Vector2(viewportTemp.Width / 2, viewportTemp.Height / 2);
+                            Vector2 centerAllign = new Vector2(viewport.Width / 2, viewport.Height / 2);
                             Vector2 textOrigin = deadFont.MeasureString(text) / 2;
                             // Multiplied by TransitionAlpha so the message fades together with the
                             // screen transition.
