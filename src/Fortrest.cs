@@ -187,9 +187,8 @@ namespace PelteLio
 
             }
 
-            // 3 is the building count for this map.
             for (int i = 0; i < cubeCrossWallList.Count; i++)
-                cubeCrossWallList[i].DrawTextureVerts(buildings, "CrossWalls", 3, view, projection, wallTexture);
+                cubeCrossWallList[i].DrawTextureVerts(buildings, "CrossWalls", numberOfBuildings, view, projection, wallTexture);
         }
     }
 }

@@ -42,7 +42,7 @@ namespace PelteLio {
             boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(100, 20, -810), worldMatrix),
                                                                           Vector3.Transform(new Vector3(810, 290, -790), worldMatrix) })));
             // This block only starts at y 200, leaving an opening from x -100 to 100 between the
-            // wall pieces on lines 36 and 40.
+            // wall pieces before and after it.
             boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-100, 200, -810), worldMatrix),
                                                                           Vector3.Transform(new Vector3(100, 290, -790), worldMatrix) })));
             boundingBoxesList.Add(new CustomBoundingBox("wall", BoundingBox.CreateFromPoints(new[] { Vector3.Transform(new Vector3(-810, 20, -810), worldMatrix),
@@ -158,7 +158,7 @@ namespace PelteLio {
             // Capacity 43 is the 44 collision boxes minus the outer shell.
             List<CubePrimitive> cubePrimitives = new List<CubePrimitive>(43);
             float texCoordScale = 1;
-            // Ground floor, as on line 126.
+            // Ground floor, the last collision box.
             cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-800, 0, -800), new Vector3(800, 50, 800), texCoordScale));
 
             // Stair steps from the bottom up, followed by the upper floor.
@@ -178,7 +178,7 @@ namespace PelteLio {
 
             cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-800, 225, -800), new Vector3(800, 250, 640), texCoordScale));
 
-            // Inner walls, then outer walls, matching lines 32 to 50.
+            // Inner walls, then outer walls, matching the wall boxes.
             cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(200, 50, -500), new Vector3(220, 225, 500), texCoordScale));
 
             cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-600, 50, -10), new Vector3(600, 225, 10), texCoordScale));
@@ -199,7 +199,7 @@ namespace PelteLio {
 
             cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(-500, 20, 790), new Vector3(810, 290, 810), texCoordScale));
 
-            // Battlement blocks in the same order as lines 52 to 101.
+            // Battlement blocks in the same order as their boxes.
             cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(710, 290, -810), new Vector3(810, 340, -790), texCoordScale));
 
             cubePrimitives.Add(new CubePrimitive(graphicsDevice, new Vector3(410, 290, -810), new Vector3(510, 340, -790), texCoordScale));

@@ -9,7 +9,9 @@ using Microsoft.Xna.Framework.Net;
 
 namespace PelteLio
 {
-    /// New class added for split screen.
+    /// <summary>
+    /// Split-screen match: one viewport, camera and HUD per ready local player of the session.
+    /// </summary>
     public class SplitScreenGame : GameScreen, Audio3D.IAudioEmitter
     {
         /// <summary>

@@ -209,9 +209,8 @@ namespace PelteLio
 
             }
 
-            // 11 is the building count for this map and the same value as numberOfBuildings.
             for (int i = 0; i < cubeCrossWallList.Count; i++)
-                cubeCrossWallList[i].DrawTextureVerts(buildings, "CrossWalls", 11, view, projection, stoneTexture);
+                cubeCrossWallList[i].DrawTextureVerts(buildings, "CrossWalls", numberOfBuildings, view, projection, stoneTexture);
         }
     }
 }
